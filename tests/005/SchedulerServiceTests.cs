@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+
+namespace Tests.SchedulerService
+{
+    public class SchedulerServiceTests
+    {
+        [Fact]
+        public void RequestsTheUrlAtOnceThenEveryIntervalUntilStopped()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid())).FullName;
+            var exe = typeof(Reporting.SchedulerService.StarterService).Assembly.Location;
+            File.Copy(exe, Path.Combine(dir, Path.GetFileName(exe)));
+            var listenerSocket = new TcpListener(IPAddress.Loopback, 0);
+            listenerSocket.Start();
+            var port = ((IPEndPoint)listenerSocket.LocalEndpoint).Port;
+            listenerSocket.Stop();
+            var config = File.ReadAllText(exe + ".config")
+                .Replace("RepeatInterval=\"60000\"", "RepeatInterval=\"400\"")
+                .Replace("http://127.0.0.1:8080/Reports", "http://127.0.0.1:" + port + "/Reports/");
+            File.WriteAllText(Path.Combine(dir, Path.GetFileName(exe) + ".config"), config);
+
+            var requests = 0;
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/Reports/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var context = listener.GetContext();
+                        Interlocked.Increment(ref requests);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }) { IsBackground = true }.Start();
+
+            var lockFile = Path.Combine(dir, "service.lock");
+            try
+            {
+                Run("mono-service", "-l:" + lockFile + " -d:" + dir + " " + Path.GetFileName(exe));
+                var started = Stopwatch.StartNew();
+                while (requests == 0 && started.ElapsedMilliseconds < 10000)
+                {
+                    Thread.Sleep(50);
+                }
+                Assert.True(requests >= 1, "the first request comes at once");
+                var first = requests;
+                Thread.Sleep(1500);
+                Assert.InRange(requests - first, 2, 5);
+
+                Run("kill", "-TERM " + File.ReadAllText(lockFile).Trim());
+                Thread.Sleep(1000);
+                var afterStop = requests;
+                Thread.Sleep(1200);
+                Assert.Equal(afterStop, requests);
+            }
+            finally
+            {
+                listener.Close();
+            }
+        }
+
+        private static void Run(string file, string arguments)
+        {
+            using (var process = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false }))
+            {
+                process.WaitForExit();
+                Assert.Equal(0, process.ExitCode);
+            }
+        }
+    }
+}
