@@ -16,28 +16,29 @@ namespace Tests.SchedulerService
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scheduler-" + Guid.NewGuid())).FullName;
             var exe = typeof(Reporting.SchedulerService.StarterService).Assembly.Location;
             File.Copy(exe, Path.Combine(dir, Path.GetFileName(exe)));
-            var listenerSocket = new TcpListener(IPAddress.Loopback, 0);
-            listenerSocket.Start();
-            var port = ((IPEndPoint)listenerSocket.LocalEndpoint).Port;
-            listenerSocket.Stop();
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             var config = File.ReadAllText(exe + ".config")
                 .Replace("RepeatInterval=\"60000\"", "RepeatInterval=\"400\"")
-                .Replace("http://127.0.0.1:8080/Reports", "http://127.0.0.1:" + port + "/Reports/");
+                .Replace("http://127.0.0.1:8080/Reports", "http://127.0.0.1:" + port + "/Reports");
             File.WriteAllText(Path.Combine(dir, Path.GetFileName(exe) + ".config"), config);
 
             var requests = 0;
-            var listener = new HttpListener();
-            listener.Prefixes.Add("http://127.0.0.1:" + port + "/Reports/");
-            listener.Start();
             new Thread(() =>
             {
                 try
                 {
                     while (true)
                     {
-                        var context = listener.GetContext();
-                        Interlocked.Increment(ref requests);
-                        context.Response.Close();
+                        using (var client = listener.AcceptTcpClient())
+                        {
+                            var stream = client.GetStream();
+                            stream.Read(new byte[4096], 0, 4096);
+                            Interlocked.Increment(ref requests);
+                            var answer = System.Text.Encoding.ASCII.GetBytes("HTTP/1.0 200 OK\r\nConnection: close\r\nContent-Length: 0\r\n\r\n");
+                            stream.Write(answer, 0, answer.Length);
+                        }
                     }
                 }
                 catch (Exception)
@@ -67,7 +68,7 @@ namespace Tests.SchedulerService
             }
             finally
             {
-                listener.Close();
+                listener.Stop();
             }
         }
 
