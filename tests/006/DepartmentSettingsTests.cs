@@ -1,0 +1,121 @@
+using System.Collections.Generic;
+using System.Data.SqlClient;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using System.Web.Mvc;
+using Axxon.Reporting.Plugin.Templating;
+using DRAREREX.Intellect.CommonPluginDataSource;
+using DRAREREX.Intellect.DataTypes;
+using DRAREREX.Reporting.URV;
+using DRAREREX.Reporting.WorkTime.Controllers;
+using Xunit;
+
+namespace Tests.Departments
+{
+    /// <summary>
+    /// The department settings as the web application calls them; tests/App.config sets DepartmentTreeNumber 1.
+    /// </summary>
+    [Collection("SqlServer")]
+    public class DepartmentSettingsTests
+    {
+        public DepartmentSettingsTests()
+        {
+            // Beside the seed: t1 holds t2 (holding t3) and t4.
+            Execute("DELETE FROM OBJ_DEPARTMENT WHERE id LIKE 't%'");
+            Execute("INSERT INTO OBJ_DEPARTMENT (id, name, owner_id) VALUES ('t1', 'Plant', '0'), ('t2', 'Shop', 't1'), ('t3', 'Line', 't2'), ('t4', 'Store', 't1')");
+        }
+
+        private static void Execute(string sql)
+        {
+            using (var connection = new SqlConnection(DBSettings.PSIMDB))
+            using (var command = new SqlCommand(sql, connection))
+            {
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static SelectTreeItem2 Tree(string username)
+        {
+            var result = (JsonResult)new WorkTimeSettingsController().GetDepartmentsForUser(username);
+            return ((IEnumerable<SelectTreeItem2>)result.Data).Single(d => d.id == "DEP:t1");
+        }
+
+        private static bool? Selected(SelectTreeItem2 node)
+        {
+            return node.state == null ? (bool?)null : node.state["selected"];
+        }
+
+        [Fact]
+        public void TreeMarksChosenDepartmentsAndAParentOnlyWhenAllItsChildrenAreChosen()
+        {
+            new WorkTimeSettingsController().SaveDepartmentsForUser("tree", new[] { "DEP:t3", "DEP:t4", "DEP:t1" });
+
+            var root = Tree("tree");
+            var shop = root.children.First();
+            Assert.Equal(new[] { "DEP:t2", "DEP:t4" }, root.children.Select(c => c.id));
+            Assert.Equal("Shop", shop.text);
+            Assert.Null(Selected(root));
+            Assert.False(Selected(shop));
+            Assert.True(Selected(shop.children.Single()));
+            Assert.True(Selected(root.children.Last()));
+        }
+
+        [Fact]
+        public void UserWithoutChoiceGetsNothingSelected()
+        {
+            var root = Tree("nobody");
+
+            Assert.False(Selected(root.children.Last()));
+            Assert.False(Selected(root.children.First().children.Single()));
+        }
+
+        [Fact]
+        public void SaveStoresTheChoiceForTheControllersTypeOnly()
+        {
+            var result = new WorkTimeSettingsController().SaveDepartmentsForUser("saver", new[] { "DEP:t2", "DEP:t2", "DEP:t4" });
+
+            Assert.Equal(true, ((JsonResult)result).Data);
+            var saved = PersonsAndDepartments.GetInstance().Operatorses["saver"];
+            Assert.Equal(new[] { "t2", "t4" }, saved[PluginType.WorkTimeManager].DepartmentsIds.OrderBy(id => id));
+            Assert.Null(saved[PluginType.AccessManager].DepartmentsIds);
+        }
+
+        [Fact]
+        public void EachPluginTypeSavesToItsOwnStorage()
+        {
+            var types = new[] { PluginType.AccessManager, PluginType.PeopleCounter, PluginType.SectionReport, PluginType.WorkTimeManager };
+            foreach (var type in types)
+            {
+                new BaseSettingsController(type).SaveDepartmentsForUser("types", new[] { "DEP:" + type });
+            }
+
+            var saved = PersonsAndDepartments.GetInstance().Operatorses["types"];
+            Assert.All(types, type => Assert.Equal(new[] { type.ToString() }, saved[type].DepartmentsIds));
+        }
+
+        [Fact]
+        public void EmptyListKeepsThePreviousChoice()
+        {
+            var controller = new WorkTimeSettingsController();
+            controller.SaveDepartmentsForUser("keeper", new[] { "DEP:t3" });
+
+            Assert.Equal(true, ((JsonResult)controller.SaveDepartmentsForUser("keeper", new string[0])).Data);
+            Assert.Equal(new[] { "t3" }, PersonsAndDepartments.GetInstance().Operatorses["keeper"][PluginType.WorkTimeManager].DepartmentsIds);
+        }
+
+        [Fact]
+        public void ServiceUsersGetTheLocalizedError()
+        {
+            Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+            foreach (var username in new[] { "rs", "anonymous" })
+            {
+                var data = ((JsonResult)new WorkTimeSettingsController().SaveDepartmentsForUser(username, new[] { "DEP:t3" })).Data;
+
+                Assert.Equal("This user can't have settings.", data.GetType().GetProperty("error").GetValue(data));
+                Assert.Null(PersonsAndDepartments.GetInstance().Operatorses[username][PluginType.WorkTimeManager].DepartmentsIds);
+            }
+        }
+    }
+}
