@@ -7,8 +7,7 @@ using DRAREREX.Intellect.DataTypes;
 namespace DRAREREX.Intellect.CommonPluginDataSource
 {
     /// <summary>
-    /// The departments the users have chosen per plug-in type, read once from the reporting system's
-    /// table UserDepartments and again on <see cref="Update"/>.
+    /// The users' chosen departments per plug-in type (table UserDepartments), read again on <see cref="Update"/>.
     /// </summary>
     public class PersonsAndDepartments
     {
@@ -29,9 +28,6 @@ namespace DRAREREX.Intellect.CommonPluginDataSource
         /// </summary>
         public OperatorsDepartments Operatorses { get; private set; }
 
-        /// <summary>
-        /// Reads the users' choice again.
-        /// </summary>
         public void Update()
         {
             var operators = new OperatorsDepartments();
@@ -73,10 +69,8 @@ namespace DRAREREX.Intellect.CommonPluginDataSource
         {
             var types = this[username];
             _operators[username] = types;
-            var departments = types[type];
-            if (departments.DepartmentsIds == null)
-                departments.DepartmentsIds = new List<string>();
-            departments.DepartmentsIds.Add(departmentId);
+            types[type].DepartmentsIds = types[type].DepartmentsIds ?? new List<string>();
+            types[type].DepartmentsIds.Add(departmentId);
         }
     }
 
