@@ -39,7 +39,7 @@ namespace PerpetuumSoft.Reporting.Components
         public Document RenderDocument(string template, IDictionary<string, object> dataSources)
         {
             _document = new Document();
-            _top = PageHeight;
+            _top = 0;
             render(XElement.Parse(template), new Dictionary<string, object>(dataSources));
             return _document;
         }
