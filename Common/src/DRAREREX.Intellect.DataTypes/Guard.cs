@@ -1,0 +1,61 @@
+using System;
+
+namespace DRAREREX.Intellect.DataTypes
+{
+    /// <summary>
+    /// Argument and state checks that throw when a condition fails.
+    /// </summary>
+    public static class Guard
+    {
+        /// <summary>
+        /// Returns the argument, or throws ArgumentNullException when it is null.
+        /// </summary>
+        public static T ArgumentNotNull<T>(T argument, string name) where T : class
+        {
+            if (argument == null)
+            {
+                throw new ArgumentNullException(name);
+            }
+            return argument;
+        }
+
+        /// <summary>
+        /// Throws ArgumentNullException for null and ArgumentException for an empty string.
+        /// </summary>
+        public static void ArgumentNotNullOrEmpty(string argument, string name)
+        {
+            ArgumentNotNull(argument, name);
+            if (argument.Length == 0)
+            {
+                throw new ArgumentException("The value must not be empty.", name);
+            }
+        }
+
+        /// <summary>
+        /// Throws ArgumentOutOfRangeException unless min &lt;= value &lt;= max.
+        /// </summary>
+        public static void ArgumentInRangeInclusive<T>(T value, string name, T min, T max) where T : IComparable<T>
+        {
+            if (value.CompareTo(min) < 0 || value.CompareTo(max) > 0)
+            {
+                throw new ArgumentOutOfRangeException(name, value, string.Format("The value must be from {0} to {1}.", min, max));
+            }
+        }
+
+        /// <summary>
+        /// Throws InvalidOperationException with the message when the condition is false.
+        /// </summary>
+        public static void Verify(bool condition, string message)
+        {
+            if (!condition)
+            {
+                throw new InvalidOperationException(message);
+            }
+        }
+
+        public static void ThrowException(Exception exception)
+        {
+            throw exception;
+        }
+    }
+}
