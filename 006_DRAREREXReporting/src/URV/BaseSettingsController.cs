@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
-using Axxon.Reporting.Plugin.Code;
 using Axxon.Reporting.Plugin.Templating;
 using DRAREREX.Intellect.AccessManager;
 using DRAREREX.Intellect.DataTypes;

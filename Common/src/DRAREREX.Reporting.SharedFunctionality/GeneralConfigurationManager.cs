@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Axxon.Reporting.Plugin.Code
+namespace DRAREREX.Reporting.SharedFunctionality
 {
     /// <summary>
     /// The reporting system's general settings, read from the application's configuration.
