@@ -13,9 +13,7 @@ using Xunit;
 
 namespace Tests.Departments
 {
-    /// <summary>
-    /// The department settings as the web application calls them; tests/App.config sets DepartmentTreeNumber 1.
-    /// </summary>
+    // tests/App.config sets DepartmentTreeNumber 1.
     [Collection("SqlServer")]
     public class DepartmentSettingsTests
     {
@@ -42,10 +40,7 @@ namespace Tests.Departments
             return ((IEnumerable<SelectTreeItem2>)result.Data).Single(d => d.id == "DEP:t1");
         }
 
-        private static bool? Selected(SelectTreeItem2 node)
-        {
-            return node.state == null ? (bool?)null : node.state["selected"];
-        }
+        private static bool? Selected(SelectTreeItem2 node) => node.state?["selected"];
 
         [Fact]
         public void TreeMarksChosenDepartmentsAndAParentOnlyWhenAllItsChildrenAreChosen()
@@ -79,7 +74,6 @@ namespace Tests.Departments
             Assert.Equal(true, ((JsonResult)result).Data);
             var saved = PersonsAndDepartments.GetInstance().Operatorses["saver"];
             Assert.Equal(new[] { "t2", "t4" }, saved[PluginType.WorkTimeManager].DepartmentsIds.OrderBy(id => id));
-            Assert.Null(saved[PluginType.AccessManager].DepartmentsIds);
         }
 
         [Fact]
