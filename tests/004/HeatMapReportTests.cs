@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Configuration;
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
@@ -11,6 +9,7 @@ using Axxon.Reporting.Plugin.Templating;
 using DRAREREX.Intellect.CustomerBehavior;
 using DRAREREX.Intellect.DataTypes;
 using DRAREREX.Reporting.CustomerBehaviorPlugin.Models;
+using Tests.Support;
 using Xunit;
 
 namespace Tests.CustomerBehavior
@@ -23,19 +22,17 @@ namespace Tests.CustomerBehavior
         private readonly Guid _door = Guid.NewGuid(), _till = Guid.NewGuid();
 
         /// <summary>
-        /// Two detectors of a 2x1 grid in a new area, the first with a zone; frames of the door on
+        /// Two detectors of a 2x1 grid, the first with a zone; frames of the door on
         /// Monday, Tuesday and Saturday.
         /// </summary>
-        public HeatMapReportTests()
+        public HeatMapReportTests(SqlServerFixture sql)
         {
-            var area = Guid.NewGuid();
-            execute("INSERT INTO [CB_AREA] VALUES (@p0, 'Hall')", area);
-            execute("INSERT INTO [CB_DETECTOR] VALUES (@p0, @p1, 'Door', 2, 1), (@p2, @p1, 'Till', 2, 1)", _door, area, _till);
-            execute("INSERT INTO [CB_ZONE] VALUES (@p0, @p1, 'Entry', '0.1,0.1;0.9,0.1;0.5,0.9')", Guid.NewGuid(), _door);
+            sql.Execute("INSERT INTO [CB_DETECTOR] VALUES (@p0, 'Door', 'Hall', 2, 1), (@p1, 'Till', 'Hall', 2, 1)", _door, _till);
+            sql.Execute("INSERT INTO [CB_ZONE] VALUES (@p0, @p1, 'Entry', '0.1,0.1;0.9,0.1;0.5,0.9')", Guid.NewGuid(), _door);
             var frames = new[] { new[] { 0, 100, 0 }, new[] { 1, 50, 0 }, new[] { 5, 0, 100 } };
             foreach (var f in frames)
             {
-                execute("INSERT INTO [CB_HEATMAP] VALUES (@p0, @p1, 0, 0, @p2), (@p0, @p1, 1, 0, @p3)", _door, Monday.AddDays(f[0]).AddHours(10), f[1], f[2]);
+                sql.Execute("INSERT INTO [CB_HEATMAP] VALUES (@p0, @p1, 0, 0, @p2), (@p0, @p1, 1, 0, @p3)", _door, Monday.AddDays(f[0]).AddHours(10), f[1], f[2]);
             }
         }
 
@@ -108,20 +105,6 @@ namespace Tests.CustomerBehavior
             Assert.Equal(DatePeriodType.Month, copy.Period.CurrentPeriodType);
             Assert.Equal(new[] { _door.ToString() }, copy.SourceDescriptors);
             Assert.Equal(WeekDaysFilter.WeekDays, copy.WeekDaysFilter);
-        }
-
-        private static void execute(string sql, params object[] values)
-        {
-            using (var connection = new SqlConnection(ConfigurationManager.ConnectionStrings["PSIMDB"].ConnectionString))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                for (var i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                command.ExecuteNonQuery();
-            }
         }
     }
 }

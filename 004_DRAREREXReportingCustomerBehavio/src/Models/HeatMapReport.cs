@@ -15,8 +15,8 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
     using DRAREREX.Reporting.CustomerBehaviorPlugin.Models.Helpers;
 
     /// <summary>
-    /// The heat map of each selected detector over the period and weekdays, with the detector's
-    /// zones drawn on it, and the legend.
+    /// The heat map of each selected detector over the period and weekdays, with its zones, and
+    /// the legend.
     /// </summary>
     [Serializable]
     [ReportMetadata(Name = REPORT_NAME, Guid = "AB22FAD4-1076-43F0-B7D7-77354127EC4C")]
@@ -29,7 +29,7 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
         private const DataTransformationFunction TRANSFORMATION = DataTransformationFunction.Linear;
 
         /// <summary>
-        /// The width in pixels the heat maps are scaled to, and the legend's width.
+        /// The width of the heat maps (scaled up from their grid) and of the legend, in pixels.
         /// </summary>
         private const int IMAGE_WIDTH = 480;
 
@@ -81,9 +81,6 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
             }
         }
 
-        /// <summary>
-        /// The detector's heat map scaled to IMAGE_WIDTH, its zones drawn in the palette's colours.
-        /// </summary>
         private Image getHeatMapImage(DetectorConfig detector, DateTime dateFrom, DateTime dateTo)
         {
             var heatMap = CustomerBehaviorStorage.GetInstance().GetHeatMap(detector.Source.Uid, dateFrom, dateTo, WeekDaysFilter);

@@ -3,13 +3,12 @@ using System;
 namespace DRAREREX.Intellect.DataTypes
 {
     /// <summary>
-    /// Argument and state checks that throw when a condition fails.
+    /// Argument and state checks: ArgumentNullException, ArgumentException for an empty string,
+    /// ArgumentOutOfRangeException, InvalidOperationException (Verify); ArgumentNotNull returns
+    /// the argument.
     /// </summary>
     public static class Guard
     {
-        /// <summary>
-        /// Returns the argument, or throws ArgumentNullException when it is null.
-        /// </summary>
         public static T ArgumentNotNull<T>(T argument, string name) where T : class
         {
             if (argument == null)
@@ -19,9 +18,6 @@ namespace DRAREREX.Intellect.DataTypes
             return argument;
         }
 
-        /// <summary>
-        /// Throws ArgumentNullException for null and ArgumentException for an empty string.
-        /// </summary>
         public static void ArgumentNotNullOrEmpty(string argument, string name)
         {
             ArgumentNotNull(argument, name);
@@ -42,9 +38,6 @@ namespace DRAREREX.Intellect.DataTypes
             }
         }
 
-        /// <summary>
-        /// Throws InvalidOperationException with the message when the condition is false.
-        /// </summary>
         public static void Verify(bool condition, string message)
         {
             if (!condition)
