@@ -1,7 +1,7 @@
-using Obvetix.Reporting.Plugin;
-using Obvetix.Reporting.Plugin.Licensing;
+using Axxon.Reporting.Plugin;
+using Axxon.Reporting.Plugin.Licensing;
 using DRAREREX.Intellect.DataTypes;
-using Microsoft.Practices.Unity;
+using Unity;
 using Reporting.WebUI.ReportViewerResources;
 using System;
 using System.ComponentModel;
@@ -36,7 +36,7 @@ namespace Reporting.WebUI.ReportViewer
             if (plugin != null)
             {
                 //cache the license check result
-                if ((string)HttpContext.Current.Cache[plugin.Name + "_valid"] != null && ((string)HttpContext.Current.Cache[plugin.Name + "_valid"] != true.ToString()))
+                if ((string)HttpContext.Current.Cache[plugin.Name + "_valid"] != true.ToString())
                 {
                     LicenseValidator licenseValidator = _unityContainer.Resolve<LicenseValidator>();
                     bool isAllowed = licenseValidator.IsAllowed(plugin.GetType());

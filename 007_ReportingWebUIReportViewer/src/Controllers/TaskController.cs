@@ -13,7 +13,7 @@ using DRAREREX.Logging;
 using Reporting.WebUI.ReportViewer.Security;
 using DRAREREX.Reporting.Utility;
 using Reporting.WebUI.ReportViewer.Models;
-using Obvetix.Reporting.Plugin.Licensing;
+using Axxon.Reporting.Plugin.Licensing;
 using System.IO;
 
 namespace Reporting.WebUI.ReportViewer.Controllers

@@ -1,5 +1,5 @@
-using Obvetix.Reporting.Plugin.PluginFactory;
-using Obvetix.Reporting.Plugin.Settings;
+using Axxon.Reporting.Plugin.PluginFactory;
+using Axxon.Reporting.Plugin.Settings;
 using DRAREREX.Intellect.DataTypes;
 using DRAREREX.Logging;
 using Newtonsoft.Json;

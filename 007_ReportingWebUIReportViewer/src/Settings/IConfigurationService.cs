@@ -1,5 +1,5 @@
 using System.ServiceModel;
-using Obvetix.Reporting.Plugin.Settings;
+using Axxon.Reporting.Plugin.Settings;
 
 namespace Reporting.WebUI.ReportViewer.Settings
 {

@@ -1,0 +1,1 @@
+<%@ Page Language="C#" Inherits="DRAREREX.TALDEVO.WebApplication._Default" %>
