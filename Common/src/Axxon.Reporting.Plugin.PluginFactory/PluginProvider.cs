@@ -30,20 +30,21 @@ namespace Axxon.Reporting.Plugin.PluginFactory
             var plugins = new List<IPlugin>();
             foreach (var file in Directory.GetFiles(folder, "*.dll"))
             {
-                Type[] types;
+                Assembly assembly;
                 try
                 {
-                    types = Assembly.Load(AssemblyName.GetAssemblyName(file)).GetTypes();
+                    assembly = Assembly.Load(AssemblyName.GetAssemblyName(file));
                 }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types.Where(t => t != null).ToArray();
-                }
-                catch (Exception)
+                catch (BadImageFormatException)
                 {
                     continue;
                 }
-                plugins.AddRange(types.Where(t => typeof(IPlugin).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
+                // Only an assembly built on this framework can hold a plug-in.
+                if (!assembly.GetReferencedAssemblies().Any(n => n.Name == typeof(IPlugin).Assembly.GetName().Name))
+                {
+                    continue;
+                }
+                plugins.AddRange(assembly.GetTypes().Where(t => typeof(IPlugin).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
                     .Select(t => (IPlugin)Activator.CreateInstance(t)));
             }
             return plugins;
