@@ -46,7 +46,7 @@ internal class Session
 {
     private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     private static readonly Regex Lexer = new Regex(
-        @"(?:\bN)?'(?:[^']|'')*'|(?:\[dbo\]|\bdbo\b)\s*\.|\b(?:big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(?:\s+NOT\s+NULL)?(?:\s+PRIMARY\s+KEY(?:\s+CLUSTERED)?)?|\(\s*max\s*\)",
+        @"(?:\bN)?'(?:[^']|'')*'|(?:\[dbo\]|\bdbo\b)\s*\.|\b(?:big)?int\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(?:\s+NOT\s+NULL)?(?:\s+PRIMARY\s+KEY(?:\s+CLUSTERED)?)?|\(\s*max\s*\)|\bSCOPE_IDENTITY\s*\(\s*\)",
         RegexOptions.IgnoreCase);
     private static readonly Regex Exec = new Regex(@"^\s*exec(?:ute)?\s+(?:\[?dbo\]?\.)?\[?(\w+)\]?(.*?);?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
     private static readonly Regex ExecArg = new Regex(@"\s*(?:@(\w+)\s*=\s*)?(N?'(?:[^']|'')*'|[^,]+)\s*(?:,|$)", RegexOptions.IgnoreCase);
@@ -367,7 +367,7 @@ internal class Session
                 values.Add(text.StartsWith('@') ? pars.GetValueOrDefault(text.Substring(1))
                     : text.EndsWith('\'') ? text.Substring(text.IndexOf('\'') + 1, text.Length - text.IndexOf('\'') - 2).Replace("''", "'")
                     : text.Equals("null", StringComparison.OrdinalIgnoreCase) ? null
-                    : long.TryParse(text, out var l) ? l : double.Parse(text, CultureInfo.InvariantCulture));
+                    : long.TryParse(text, out var l) ? (object)l : double.Parse(text, CultureInfo.InvariantCulture));
             }
             Proc(w, exec.Groups[1].Value, names, values);
             if (!inProc)
@@ -382,6 +382,7 @@ internal class Session
                 m.Value.EndsWith('\'') ? m.Value.Substring(m.Value.IndexOf('\''))
                 : m.Value.StartsWith('(') ? ""
                 : m.Value.EndsWith('.') ? ""
+                : m.Value.StartsWith("SCOPE", StringComparison.OrdinalIgnoreCase) ? "last_insert_rowid()"
                 : "integer PRIMARY KEY AUTOINCREMENT");
             foreach (var p in pars)
                 cmd.Parameters.AddWithValue("@" + p.Key, p.Value ?? DBNull.Value);
