@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace Tests.Support
@@ -39,14 +38,11 @@ namespace Tests.Support
                 UseShellExecute = false,
                 RedirectStandardOutput = true
             });
-            if (_process.StandardOutput.ReadLine() == null)
-                throw new InvalidOperationException("The SQL Server stand-in did not start: " + dll);
+            _process.StandardOutput.ReadLine();
             ConnectionString = $"Data Source=127.0.0.1,{port};Initial Catalog=intellect;User ID=sa;Password=sa";
 
-            var schema = Path.Combine(root, "Common/Database");
-            foreach (var file in Directory.Exists(schema) ? Directory.GetFiles(schema, "*.sql").OrderBy(f => f).ToArray() : new string[0])
-                foreach (var batch in Regex.Split(File.ReadAllText(file), @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase).Where(b => b.Trim().Length > 0))
-                    Execute(batch);
+            foreach (var file in Directory.GetFiles(Path.Combine(root, "Common/Database"), "*.sql").OrderBy(f => f))
+                Execute(File.ReadAllText(file));
 
             var strings = ConfigurationManager.ConnectionStrings;
             typeof(ConfigurationElement).GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
