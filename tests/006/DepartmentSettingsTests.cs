@@ -1,7 +1,8 @@
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using System.Configuration;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Web.Mvc;
 using Axxon.Reporting.Plugin.Templating;
@@ -9,35 +10,35 @@ using DRAREREX.Intellect.CommonPluginDataSource;
 using DRAREREX.Intellect.DataTypes;
 using DRAREREX.Reporting.URV;
 using DRAREREX.Reporting.WorkTime.Controllers;
+using Tests.Support;
 using Xunit;
 
 namespace Tests.Departments
 {
-    // tests/App.config sets DepartmentTreeNumber 1.
     [Collection("SqlServer")]
     public class DepartmentSettingsTests
     {
-        public DepartmentSettingsTests()
+        public DepartmentSettingsTests(SqlServerFixture server)
         {
             // Beside the seed: t1 holds t2 (holding t3) and t4.
-            Execute("DELETE FROM OBJ_DEPARTMENT WHERE id LIKE 't%'");
-            Execute("INSERT INTO OBJ_DEPARTMENT (id, name, owner_id) VALUES ('t1', 'Plant', '0'), ('t2', 'Shop', 't1'), ('t3', 'Line', 't2'), ('t4', 'Store', 't1')");
-        }
-
-        private static void Execute(string sql)
-        {
-            using (var connection = new SqlConnection(DBSettings.PSIMDB))
-            using (var command = new SqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            server.Execute("DELETE FROM OBJ_DEPARTMENT WHERE id LIKE 't%'");
+            server.Execute("INSERT INTO OBJ_DEPARTMENT (id, name, owner_id) VALUES ('t1', 'Plant', '0'), ('t2', 'Shop', 't1'), ('t3', 'Line', 't2'), ('t4', 'Store', 't1')");
         }
 
         private static SelectTreeItem2 Tree(string username)
         {
             var result = (JsonResult)new WorkTimeSettingsController().GetDepartmentsForUser(username);
             return ((IEnumerable<SelectTreeItem2>)result.Data).Single(d => d.id == "DEP:t1");
+        }
+
+        /// <summary>Sets the app setting DepartmentTreeNumber of this process (Mono's configuration), null removes it.</summary>
+        private static void SetTreeNumber(string value)
+        {
+            var system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var settings = ((Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system)).AppSettings.Settings;
+            settings.Remove("DepartmentTreeNumber");
+            if (value != null)
+                settings.Add("DepartmentTreeNumber", value);
         }
 
         private static bool? Selected(SelectTreeItem2 node) => node.state?["selected"];
@@ -47,21 +48,30 @@ namespace Tests.Departments
         {
             new WorkTimeSettingsController().SaveDepartmentsForUser("tree", new[] { "DEP:t3", "DEP:t4", "DEP:t1" });
 
-            var root = Tree("tree");
-            var shop = root.children.First();
-            Assert.Equal(new[] { "DEP:t2", "DEP:t4" }, root.children.Select(c => c.id));
-            Assert.Equal("Shop", shop.text);
-            Assert.Null(Selected(root));
-            Assert.False(Selected(shop));
-            Assert.True(Selected(shop.children.Single()));
-            Assert.True(Selected(root.children.Last()));
+            SetTreeNumber("1");
+            try
+            {
+                var root = Tree("tree");
+                var shop = root.children.First();
+                Assert.Equal(new[] { "DEP:t2", "DEP:t4" }, root.children.Select(c => c.id));
+                Assert.Equal("Shop", shop.text);
+                Assert.Null(Selected(root));
+                Assert.False(Selected(shop));
+                Assert.True(Selected(shop.children.Single()));
+                Assert.True(Selected(root.children.Last()));
+            }
+            finally
+            {
+                SetTreeNumber(null);
+            }
         }
 
         [Fact]
-        public void UserWithoutChoiceGetsNothingSelected()
+        public void UserWithoutChoiceGetsEachDepartmentUnselectedByDefault()
         {
             var root = Tree("nobody");
 
+            Assert.False(Selected(root));
             Assert.False(Selected(root.children.Last()));
             Assert.False(Selected(root.children.First().children.Single()));
         }
