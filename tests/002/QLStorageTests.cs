@@ -41,9 +41,9 @@ namespace Tests.QueueLength
             {
                 Assert.Empty(QLStorage.GetInstance().GetLinkedCameras("s1", null));
                 Assert.Empty(QLStorage.GetInstance().GetLinkedCameras("s1", "QLLINK WHERE 1=1 --"));
-                Assert.DoesNotContain("failed", log.ToString());
+                Assert.DoesNotContain("QLLINK WHERE", log.ToString());
                 Assert.Empty(QLStorage.GetInstance().GetLinkedCameras("s1", "QLMISSING"));
-                Assert.Contains("failed", log.ToString());
+                Assert.Contains("(QLMISSING) - failed", log.ToString());
             }
             finally
             {
