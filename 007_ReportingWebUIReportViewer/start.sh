@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
-# Starts the web application from this folder: fastcgi-mono-server4 on 127.0.0.1:9000 behind nginx
-# on 127.0.0.1:<port> (8080 unless given). `start.sh stop` stops both. Run files go to obj/run/.
+# Starts the web application from this folder: fastcgi-mono-server4 on 127.0.0.1:<fastcgi port> (9000)
+# behind nginx on 127.0.0.1:<port> (8080): `start.sh [port [fastcgi port]]`; `start.sh stop` stops both.
+# Run files go to obj/run/.
 set -euo pipefail
 app="$(cd "$(dirname "$0")" && pwd)"
 run="$app/obj/run"
@@ -11,6 +12,7 @@ if [ "${1:-}" = stop ]; then
     exit 0
 fi
 port="${1:-8080}"
+fastcgi="${2:-9000}"
 mkdir -p "$run/tmp"
 cat > "$run/nginx.conf" <<EOF
 pid $run/nginx.pid;
@@ -27,7 +29,7 @@ http {
         listen 127.0.0.1:$port;
         root $app;
         location / {
-            fastcgi_pass 127.0.0.1:9000;
+            fastcgi_pass 127.0.0.1:$fastcgi;
             fastcgi_param REQUEST_METHOD \$request_method;
             fastcgi_param SCRIPT_NAME \$fastcgi_script_name;
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
@@ -39,7 +41,7 @@ http {
     }
 }
 EOF
-TMPDIR="$run/tmp" MONO_DEBUG=no-gdb-backtrace setsid fastcgi-mono-server4 "/applications=/:$app" /socket=tcp:127.0.0.1:9000 \
+TMPDIR="$run/tmp" MONO_DEBUG=no-gdb-backtrace setsid fastcgi-mono-server4 "/applications=/:$app" /socket=tcp:127.0.0.1:$fastcgi \
     > "$run/fastcgi.log" 2>&1 < /dev/null &
 echo $! > "$run/fastcgi.pid"
 nginx -c "$run/nginx.conf" -p "$run"
