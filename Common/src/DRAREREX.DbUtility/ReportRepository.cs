@@ -58,7 +58,7 @@ namespace DRAREREX.DbUtility
         public void AddTask(Task task)
         {
             task.TaskId = Convert.ToInt32(Query("INSERT INTO ReportTask (Owner, Active, ScheduleItemId, Folders, EmailAddresses, LastRunTime, LastActivationTime) "
-                + "VALUES (@owner, @active, @schedule, @folders, @emails, @lastRun, @activation); SELECT MAX(TaskId) FROM ReportTask",
+                + "VALUES (@owner, @active, @schedule, @folders, @emails, @lastRun, @activation); SELECT SCOPE_IDENTITY()",
                 r => r.GetValue(0), taskValues(task, "@owner", task.Owner)).Single());
             saveRules(task);
         }
