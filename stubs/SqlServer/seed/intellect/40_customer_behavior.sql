@@ -1,7 +1,6 @@
--- Stand-in data of the platform's customer-behaviour detectors: each camera source with its area and
--- heat-map grid, its zones (points "x,y;..." in fractions of the image) and its heat-map frames, one row
--- per grid cell (0..100). Sample: a frame every 6 hours of the week from 2026-12-07, hot on the left on
--- weekdays, on the right at weekends.
+-- Stand-in data of the platform's customer-behaviour detectors: camera sources (area, heat-map grid), their
+-- zones (points "x,y;..." in fractions of the image) and heat-map frames, one row per grid cell (0..100):
+-- every 6 hours of the week from 2026-12-07, hot on the left on weekdays, on the right at weekends.
 CREATE TABLE [CB_DETECTOR] ([uid] uniqueidentifier PRIMARY KEY, [name] nvarchar(100), [area] nvarchar(100), [width] int, [height] int);
 CREATE TABLE [CB_ZONE] ([uid] uniqueidentifier PRIMARY KEY, [detector_uid] uniqueidentifier, [name] nvarchar(100), [points] nvarchar(1000));
 CREATE TABLE [CB_HEATMAP] ([detector_uid] uniqueidentifier, [time] datetime, [x] int, [y] int, [value] int);
