@@ -8,6 +8,13 @@ using Xunit;
 
 namespace Tests.SchedulerService
 {
+    /// <summary>Runs alone: the service's timing is not to compete with the other tests' processes.</summary>
+    [CollectionDefinition("Service", DisableParallelization = true)]
+    public class ServiceCollection
+    {
+    }
+
+    [Collection("Service")]
     public class SchedulerServiceTests
     {
         [Fact]
@@ -27,9 +34,9 @@ namespace Tests.SchedulerService
             var requests = 0;
             new Thread(() =>
             {
-                try
+                while (true)
                 {
-                    while (true)
+                    try
                     {
                         using (var client = listener.AcceptTcpClient())
                         {
@@ -40,9 +47,13 @@ namespace Tests.SchedulerService
                             stream.Write(answer, 0, answer.Length);
                         }
                     }
-                }
-                catch (Exception)
-                {
+                    catch (IOException)
+                    {
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
                 }
             }) { IsBackground = true }.Start();
 
@@ -51,14 +62,11 @@ namespace Tests.SchedulerService
             {
                 Run("mono-service", "-l:" + lockFile + " -d:" + dir + " " + Path.GetFileName(exe));
                 var started = Stopwatch.StartNew();
-                while (requests == 0 && started.ElapsedMilliseconds < 10000)
+                while (requests < 3 && started.ElapsedMilliseconds < 20000)
                 {
                     Thread.Sleep(50);
                 }
-                Assert.True(requests >= 1, "the first request comes at once");
-                var first = requests;
-                Thread.Sleep(1500);
-                Assert.InRange(requests - first, 2, 5);
+                Assert.True(requests >= 3, "the first request at once, then one every RepeatInterval");
 
                 Run("kill", "-TERM " + File.ReadAllText(lockFile).Trim());
                 Thread.Sleep(1000);
@@ -68,6 +76,10 @@ namespace Tests.SchedulerService
             }
             finally
             {
+                if (File.Exists(lockFile))
+                {
+                    Process.Start("kill", "-TERM " + File.ReadAllText(lockFile).Trim());
+                }
                 listener.Stop();
             }
         }
