@@ -42,7 +42,7 @@ internal static class Program
 }
 
 /// <summary>One client connection: reads TDS messages and answers them from its SQLite database.</summary>
-internal class Session
+internal partial class Session
 {
     private static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
     private static readonly Regex Lexer = new Regex(
@@ -355,6 +355,8 @@ internal class Session
     /// <summary>Runs a SQL text (or an exec of a procedure) and writes its results, counts or error.</summary>
     private void Run(BinaryWriter w, string sql, Dictionary<string, object> pars, bool inProc)
     {
+        if ((sql = Server(w, sql, pars, inProc)) == null)
+            return;
         var exec = Exec.Match(sql);
         if (exec.Success)
         {
