@@ -1,26 +1,23 @@
-// Stand-in for Microsoft SQL Server, continued: the server statements 003 RemoteProtocolConnector sends, done
-// for real on the SQLite files. CREATE DATABASE (also its IF NOT EXISTS on sys.databases batch) creates
-// <data>/<name>.db; sys.servers, sp_addlinkedserver and sp_addlinkedsrvlogin use tables of master.db, seen
-// as schema sys; IF [NOT] EXISTS (SELECT ... sysobjects ... OBJECT_ID(...)) runs its body when the condition
-// holds; sp_rename renames a table; CREATE / DROP SYNONYM keep master.db's sys.synonyms, and a synonym's name
-// in later statements is replaced by its target (another database is attached; a linked server must be in
-// sys.servers and is taken to be this stand-in); DISABLE / ENABLE TRIGGER drop a table's triggers and keep
-// them in sys.disabled_triggers until enabled; CREATE TRIGGER ... AFTER INSERT|UPDATE|DELETE AS ... becomes a
-// SQLite row trigger in which inserted / deleted are the NEW / OLD row.
+// Stand-in for Microsoft SQL Server, continued: the server statements 003 RemoteProtocolConnector sends, done on
+// the SQLite files. master.db, attached as schema sys, keeps sys.servers (with linked logins), sys.synonyms and
+// the disabled triggers; sysobjects and OBJECT_ID see the current database. A synonym's name in later statements
+// becomes its target (another database is attached; a linked server in sys.servers is taken to be this stand-in).
+// CREATE TRIGGER ... AFTER INSERT|UPDATE|DELETE becomes a SQLite row trigger where inserted / deleted are NEW / OLD.
 using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 internal partial class Session
 {
     private const string Name = @"\[((?:[^\]]|\]\])+)\]|(\w+)";
+    private const string D = @"(?:\[?dbo\]?\.)?";
     private const RegexOptions Opt = RegexOptions.IgnoreCase | RegexOptions.Singleline;
     private static readonly Regex CreateDb = new Regex(@"^\s*(?:if\s+NOT\s+EXISTS\s*\(SELECT \* FROM sys\.databases WHERE name = @(\w+)\).*QUOTENAME\(@\1\).*|CREATE\s+DATABASE\s+(?:" + Name + @")\s*;?\s*)$", Opt);
     private static readonly Regex AddServer = new Regex(@"^\s*EXEC\s+(?:master\.dbo\.)?(sp_addlinkedserver|sp_addlinkedsrvlogin)\b(.*)$", Opt);
     private static readonly Regex If = new Regex(@"^\s*IF\s*\(?\s*(NOT\s+)?EXISTS\s*\((SELECT\b[^()]*(?:\([^()]*\)[^()]*)*)\)\s*\)?\s*(?:BEGIN\b(.*)\bEND\s*;?|(.*))\s*$", Opt);
     private static readonly Regex Rename = new Regex(@"^\s*EXEC\s+sp_rename\s+N?'\[?([^'\]]+)\]?'\s*,\s*N?'([^']+)'\s*;?\s*$", Opt);
-    private static readonly Regex Synonym = new Regex(@"^\s*(CREATE|DROP)\s+SYNONYM\s+(?:\[?dbo\]?\.)?(?:" + Name + @")(?:\s+FOR\s+(?:(?:" + Name + @")\.)?(?:" + Name + @")\.(?:\[?dbo\]?)\.(?:" + Name + @"))?\s*;?\s*$", Opt);
-    private static readonly Regex Switch = new Regex(@"^\s*(DISABLE|ENABLE)\s+TRIGGER\s+(ALL|" + Name + @")\s+ON\s+(?:\[?dbo\]?\.)?(?:" + Name + @")\s*;?\s*$", Opt);
-    private static readonly Regex Trigger = new Regex(@"^\s*CREATE\s+TRIGGER\s+(?:\[?dbo\]?\.)?(?:" + Name + @")\s+ON\s+(?:\[?dbo\]?\.)?(?:" + Name + @")\s+(?:AFTER|FOR)\s+(INSERT|UPDATE|DELETE)\s+AS\s+(?:BEGIN\b(.*)\bEND|(.*?))\s*;?\s*$", Opt);
+    private static readonly Regex Synonym = new Regex(@"^\s*(CREATE|DROP)\s+SYNONYM\s+" + D + @"(?:" + Name + @")(?:\s+FOR\s+(?:(?:" + Name + @")\.)?(?:" + Name + @")\.(?:\[?dbo\]?)\.(?:" + Name + @"))?\s*;?\s*$", Opt);
+    private static readonly Regex Switch = new Regex(@"^\s*(DISABLE|ENABLE)\s+TRIGGER\s+(ALL|" + Name + @")\s+ON\s+" + D + @"(?:" + Name + @")\s*;?\s*$", Opt);
+    private static readonly Regex Trigger = new Regex(@"^\s*CREATE\s+TRIGGER\s+" + D + @"(?:" + Name + @")\s+ON\s+" + D + @"(?:" + Name + @")\s+(?:AFTER|FOR)\s+(INSERT|UPDATE|DELETE)\s+AS\s+(?:BEGIN\b(.*)\bEND|(.*?))\s*;?\s*$", Opt);
 
     private SqliteConnection _prepared;
 
@@ -75,12 +72,10 @@ internal partial class Session
             {
                 var text = arg.Groups[2].Value.Trim();
                 a["@" + arg.Groups[1].Value] = text.StartsWith('@') ? pars.GetValueOrDefault(text.Substring(1))
-                    : text.EndsWith('\'') ? text.Substring(text.IndexOf('\'') + 1, text.Length - text.IndexOf('\'') - 2).Replace("''", "'") : null;
+                    : text.EndsWith('\'') ? Regex.Match(text, "'(.*)'").Groups[1].Value.Replace("''", "'") : null;
             }
             if (m.Groups[1].Value.Equals("sp_addlinkedserver", StringComparison.OrdinalIgnoreCase))
                 Query("INSERT INTO sys.servers VALUES (@server, @srvproduct)", a);
-            else if (Query("SELECT 1 FROM sys.servers WHERE name = @rmtsrvname", a) == null)
-                throw new InvalidOperationException($"The server '{a["@rmtsrvname"]}' does not exist.");
             else
                 Query("INSERT INTO sys.linked_logins VALUES (@rmtsrvname, @useself, @locallogin, @rmtuser, @rmtpassword)", a);
             return ";";
@@ -113,16 +108,15 @@ internal partial class Session
             var which = " AND (@name IS NULL OR name = @name COLLATE NOCASE)";
             if (m.Groups[1].Value.Equals("DISABLE", StringComparison.OrdinalIgnoreCase))
             {
-                foreach (var name in Column("SELECT name FROM main.sqlite_master WHERE type = 'trigger' AND tbl_name = @tbl COLLATE NOCASE" + which, t))
-                {
-                    Query("INSERT INTO sys.disabled_triggers SELECT @db, @tbl, name, sql FROM main.sqlite_master WHERE type = 'trigger' AND name = @n", Pars("db", _dbName, "tbl", t["@tbl"], "n", name));
-                    Query($"DROP TRIGGER main.[{name}]", null);
-                }
+                var triggers = "FROM main.sqlite_master WHERE type = 'trigger' AND tbl_name = @tbl COLLATE NOCASE" + which;
+                Query("INSERT INTO sys.disabled_triggers SELECT @db, @tbl, name, sql " + triggers, t);
+                foreach (var name in Rows("SELECT name " + triggers, t))
+                    Query($"DROP TRIGGER main.[{name[0]}]", null);
             }
             else
             {
-                foreach (var text in Column("SELECT sql FROM sys.disabled_triggers WHERE db = @db AND tbl = @tbl" + which, t))
-                    Query(text, null);
+                foreach (var text in Rows("SELECT sql FROM sys.disabled_triggers WHERE db = @db AND tbl = @tbl" + which, t))
+                    Query(text[0], null);
                 Query("DELETE FROM sys.disabled_triggers WHERE db = @db AND tbl = @tbl" + which, t);
             }
             return ";";
@@ -130,18 +124,18 @@ internal partial class Session
         if ((m = Trigger.Match(sql)).Success)
         {
             var table = Unquote(m, 3);
-            var columns = Column($"SELECT name FROM pragma_table_info('{table.Replace("'", "''")}')", null);
+            var columns = Rows("SELECT name FROM pragma_table_info(@t)", Pars("t", table)).Select(c => c[0]);
             var body = Regex.Replace(m.Groups[6].Success ? m.Groups[6].Value : m.Groups[7].Value, @"\b(inserted|deleted)\b", x =>
                 "(SELECT " + string.Join(", ", columns.Select(c => $"{(x.Value.StartsWith('i') ? "NEW" : "OLD")}.[{c}] AS [{c}]")) + ")", RegexOptions.IgnoreCase);
             return $"CREATE TRIGGER [{Unquote(m, 1)}] AFTER {m.Groups[5].Value} ON [{table}] FOR EACH ROW BEGIN {body.Trim().TrimEnd(';')}; END";
         }
         foreach (var syn in Rows("SELECT name, server, target_db, target FROM sys.synonyms WHERE db = @db", Pars("db", _dbName)))
         {
-            var use = new Regex(@"(?<![\w.\]@#'])(?:(?:\[dbo\]|\bdbo\b)\s*\.\s*)?(?:\[" + Regex.Escape(syn[0]) + @"\]|\b" + Regex.Escape(syn[0]) + @"\b)(?![\w\[])", RegexOptions.IgnoreCase);
+            var use = new Regex(@"(?<![\w.\]@#'])" + D + @"(?:\[" + Regex.Escape(syn[0]) + @"\]|\b" + Regex.Escape(syn[0]) + @"\b)(?![\w\[])", RegexOptions.IgnoreCase);
             if (!use.IsMatch(sql))
                 continue;
             if (syn[1] != null && Query("SELECT 1 FROM sys.servers WHERE name = @s", Pars("s", syn[1])) == null)
-                throw new InvalidOperationException($"Could not find server '{syn[1]}' in sys.servers. Verify that the correct server name was specified.");
+                throw new InvalidOperationException($"Could not find server '{syn[1]}' in sys.servers.");
             var alias = "main";
             if (!syn[2].Equals(_dbName, StringComparison.OrdinalIgnoreCase))
             {
@@ -153,7 +147,7 @@ internal partial class Session
         return sql;
     }
 
-    /// <summary>Attaches a database's file under an alias unless it is attached already (SQLite keeps a pooled handle's attachments).</summary>
+    /// <summary>Attaches a database's file unless it is attached already (a pooled SQLite handle keeps them).</summary>
     private void Attach(string alias, string database)
     {
         if (Query("SELECT 1 FROM pragma_database_list WHERE name = @a", Pars("a", alias)) == null)
@@ -177,11 +171,6 @@ internal partial class Session
     private string[] Query(string sql, Dictionary<string, object> pars)
     {
         return Rows(sql, pars).FirstOrDefault();
-    }
-
-    private List<string> Column(string sql, Dictionary<string, object> pars)
-    {
-        return Rows(sql, pars).Select(r => r[0]).ToList();
     }
 
     private List<string[]> Rows(string sql, Dictionary<string, object> pars)
