@@ -14,7 +14,6 @@ using DRAREREX.Localization;
 using DRAREREX.Logging;
 using DRAREREX.Reporting.IncidentManager.Models;
 using DRAREREX.Reporting.SharedFunctionality;
-using DRAREREX.Reporting.SharedFunctionality.Extensions;
 using DRAREREX.Reporting.Utility;
 using PerpetuumSoft.Reporting.Components;
 using ITU = DRAREREX.Utility;
