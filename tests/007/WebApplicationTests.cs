@@ -14,7 +14,7 @@ namespace Tests.WebApplication
     /// The jobs of the web application, through HTTP on the started application.
     /// </summary>
     [Collection("SqlServer")]
-    public class WebApplicationTests : IClassFixture<WebApplicationHost>
+    public partial class WebApplicationTests : IClassFixture<WebApplicationHost>
     {
         private readonly SqlServerFixture _db;
         private readonly WebApplicationHost _host;

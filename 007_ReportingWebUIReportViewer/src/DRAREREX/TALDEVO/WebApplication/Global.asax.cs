@@ -52,7 +52,9 @@ namespace DRAREREX.TALDEVO.WebApplication
 
         protected void Application_BeginRequest()
         {
-            if (Request.AppRelativeCurrentExecutionFilePath == "~/" && Monitor.TryEnter(_tasksLock))
+            // The root is served by Default.aspx.
+            var path = Request.AppRelativeCurrentExecutionFilePath;
+            if ((path == "~/" || string.Equals(path, "~/Default.aspx", StringComparison.OrdinalIgnoreCase)) && Monitor.TryEnter(_tasksLock))
             {
                 try
                 {

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using DRAREREX.DbUtility;
+using DRAREREX.DbUtility.Entities;
+using DRAREREX.Reporting.CustomerBehaviorPlugin.Models;
+using Reporting.WebUI.ReportViewerResources;
+using Tests.Support;
+using Xunit;
+
+namespace Tests.WebApplication
+{
+    public partial class WebApplicationTests
+    {
+        private readonly ReportRepository _tasks = new ReportRepository();
+
+        private int scheduleOf(string owner, DateTime start, int repeatMinutes = 0)
+        {
+            _db.Execute("INSERT INTO ScheduleItem (Owner, StartTime, RepeatMinutes) VALUES (@p0, @p1, @p2)", owner, start, repeatMinutes);
+            return _tasks.GetScheduleItems(owner, false).Max(s => s.ScheduleItemId);
+        }
+
+        /// <summary>
+        /// A rule of the owner that runs the heat-map report (004) for no detectors.
+        /// </summary>
+        private int ruleOf(string owner)
+        {
+            var parameters = new MemoryStream();
+            new BinaryFormatter().Serialize(parameters, new HeatMapReport { SourceDescriptors = new List<string>() });
+            _db.Execute("INSERT INTO ReportRule (Owner, Name, Description, ReportGuid, Parameters) VALUES (@p0, 'Heat map', 'Weekly', @p1, @p2)",
+                owner, new Guid("AB22FAD4-1076-43F0-B7D7-77354127EC4C"), parameters.ToArray());
+            return _tasks.GetRules(owner, false).Max(r => r.RuleId);
+        }
+
+        private Task taskOf(string owner, string folders = "", string emails = "", bool active = false, DateTime? start = null)
+        {
+            var task = new Task { Owner = owner, Active = active, ScheduleItemId = scheduleOf(owner, start ?? DateTime.UtcNow), Folders = folders, EmailAddresses = emails, RuleIds = new List<int> { ruleOf(owner) } };
+            _tasks.AddTask(task);
+            return task;
+        }
+
+        [Fact]
+        public void TheTaskListShowsAnAdministratorEveryTaskAndAUserHisOwn()
+        {
+            var other = newUser();
+            taskOf("user");
+            taskOf(other);
+            var mine = logOn("user", "user123").Get("/Task/Tasks").Body;
+            Assert.Contains("<td>user</td>", mine);
+            Assert.DoesNotContain(other, mine);
+            var all = logOn("admin", "admin123").Get("/Task/Tasks").Body;
+            Assert.Contains("<td>user</td>", all);
+            Assert.Contains(other, all);
+        }
+
+        [Fact]
+        public void ATaskCanBeCreatedOnlyWithRulesAndSchedules()
+        {
+            var name = newUser();
+            var browser = logOn(name);
+            Assert.Equal(Resources.CannotCreateTaskNoRules, (string)json(browser.Get("/Task/CanCreate"))["Message"]);
+            ruleOf(name);
+            Assert.Equal(Resources.CannotCreateTaskNoSchedules, (string)json(browser.Get("/Task/CanCreate"))["Message"]);
+            scheduleOf(name, DateTime.UtcNow);
+            Assert.True((bool)json(browser.Get("/Task/CanCreate"))["Success"]);
+        }
+
+        [Fact]
+        public void ATaskIsCreatedEditedSwitchedOnAndDeleted()
+        {
+            var name = newUser();
+            var rule = ruleOf(name);
+            var schedule = scheduleOf(name, new DateTime(2026, 1, 1, 8, 0, 0), 60);
+            var browser = logOn(name);
+            Assert.Contains("2026-01-01 08:00, every 60 min", browser.Get("/Task/Create").Body);
+            var form = "Owner=" + name + "&ScheduleItemId=" + schedule + "&RuleIds=" + rule + "&Active=false&EmailAddresses=a@example.com";
+            Assert.True((bool)json(browser.Post("/Task/Create", "TaskId=0&" + form + "&Folders=/tmp/a"))["Success"]);
+            var task = _tasks.GetTasks(name, false).Single();
+            Assert.Equal(new[] { rule }, _tasks.GetTaskRulesIds(task.TaskId));
+
+            Assert.Contains("value=\"/tmp/a\"", browser.Get("/Task/Edit/" + task.TaskId).Body);
+            Assert.Equal("/Task/Tasks", browser.Get("/Task/Edit/" + (task.TaskId + 1000)).Location);
+            browser.Post("/Task/Edit/" + task.TaskId, "TaskId=" + task.TaskId + "&" + form + "&Folders=/tmp/b");
+            Assert.Equal("/tmp/b", _tasks.GetTask(task.TaskId).Folders);
+
+            _db.Execute("UPDATE ReportTask SET LastRunTime = @p0 WHERE TaskId = @p1", DateTime.UtcNow.AddDays(-1), task.TaskId);
+            Assert.True((bool)json(browser.Get("/Task/ToggleActive/" + task.TaskId))["Active"]);
+            task = _tasks.GetTask(task.TaskId);
+            Assert.Null(task.LastRunTime);
+            Assert.InRange(task.LastActivationTime.Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
+
+            browser.Get("/Task/Delete/" + task.TaskId);
+            Assert.Null(_tasks.GetTask(task.TaskId));
+        }
+
+        [Fact]
+        public void FoldersAreCheckedAndATaskNeedsFoldersOrEmails()
+        {
+            var admin = logOn("admin", "admin123");
+            var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var answer = json(admin.Get("/Task/ValidateFolders?folders=" + Path.GetTempPath() + ";" + missing));
+            Assert.False((bool)answer["Success"]);
+            Assert.Contains(missing, (string)answer["Message"]);
+            Assert.Contains(Resources.DoYouWantToContinue, (string)answer["Message"]);
+            var bare = taskOf("admin");
+            Assert.Equal(Resources.EmailsOrFoldersRequired, (string)json(admin.Get("/Task/ValidateFoldersAndEmails/" + bare.TaskId))["Message"]);
+            _tasks.DeleteTask(bare.TaskId);
+        }
+
+        [Fact]
+        public void ExecuteNowPutsEachRulesReportIntoTheFoldersAndMailsIt()
+        {
+            using (var smtp = new SmtpReceiver())
+            {
+                var admin = logOn("admin", "admin123");
+                admin.Post("/Mail/EmailSettings", "Email=reports@example.com&Host=127.0.0.1&Port=" + smtp.Port + "&EnableSSL=false&AddMailBody=true");
+                var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+                var task = taskOf("admin", folder, "a@example.com");
+
+                Assert.True((bool)json(admin.Get("/Task/Execute/" + task.TaskId))["Success"]);
+                Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(folder, "Heat map.pdf")));
+                Assert.Contains("Heat map.pdf", smtp.Messages.Single());
+                Assert.NotNull(_tasks.GetTask(task.TaskId).LastRunTime);
+                Assert.Equal("Task not found", (string)json(admin.Get("/Task/Execute/" + (task.TaskId + 1000)))["Error"]);
+                _tasks.DeleteTask(task.TaskId);
+            }
+        }
+
+        [Fact]
+        public void ARequestOfTheApplicationRunsADueTaskOnceUntilItsNextTime()
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            var task = taskOf("admin", folder, "", true, DateTime.UtcNow.AddMinutes(-5));
+            new Browser(_host).Get("/");
+            var report = Path.Combine(folder, "Heat map.pdf");
+            Assert.True(File.Exists(report));
+            File.Delete(report);
+            new Browser(_host).Get("/");
+            Assert.False(File.Exists(report));
+            _tasks.DeleteTask(task.TaskId);
+        }
+    }
+}
