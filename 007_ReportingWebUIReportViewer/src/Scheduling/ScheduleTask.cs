@@ -9,6 +9,7 @@ using Axxon.Reporting.Plugin;
 using Axxon.Reporting.Plugin.Attributes;
 using Axxon.Reporting.Plugin.PluginFactory;
 using DRAREREX.DbUtility;
+using DRAREREX.Intellect.CommonPluginDataSource;
 using Reporting.WebUI.ReportViewer.Code;
 
 namespace Reporting.WebUI.ReportViewer.Scheduling
@@ -78,7 +79,7 @@ namespace Reporting.WebUI.ReportViewer.Scheduling
             var reportType = PluginProvider.AvailablePlugins
                 .SelectMany(p => p.GetType().Assembly.GetTypes())
                 .First(t => string.Equals(t.GetCustomAttribute<ReportMetadataAttribute>()?.Guid, guid, StringComparison.OrdinalIgnoreCase));
-            var formatter = new BinaryFormatter { Context = new StreamingContext(StreamingContextStates.All) };
+            var formatter = new BinaryFormatter { Context = new StreamingContext(StreamingContextStates.All, new CommonPluginStorage()) };
             using (var stream = new MemoryStream(parameters))
             {
                 var report = (ReportBase)formatter.Deserialize(stream);
