@@ -45,11 +45,7 @@ namespace Tests.WebApplication
             activeTask(DateTime.UtcNow.AddHours(1));
             Assert.Equal(2, provider.GetNextTasks().Count());
 
-            foreach (var done in new[] { first, second })
-            {
-                done.LastRunTime = DateTime.UtcNow;
-                _tasks.UpdateTask(done);
-            }
+            _db.Execute("UPDATE ReportTask SET LastRunTime = @p0 WHERE TaskId IN (@p1, @p2)", DateTime.UtcNow, first.TaskId, second.TaskId);
             Assert.Empty(provider.GetNextTasks());
             _db.Execute("DELETE FROM ReportTask WHERE Owner = 'provider'");
         }

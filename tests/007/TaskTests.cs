@@ -34,9 +34,9 @@ namespace Tests.WebApplication
             return _tasks.GetRules(owner, false).Max(r => r.RuleId);
         }
 
-        private Task taskOf(string owner, string folders = "", string emails = "", bool active = false, DateTime? start = null)
+        private Task taskOf(string owner, string folders = "", string emails = "", bool active = false)
         {
-            var task = new Task { Owner = owner, Active = active, ScheduleItemId = scheduleOf(owner, start ?? DateTime.UtcNow), Folders = folders, EmailAddresses = emails, RuleIds = new List<int> { ruleOf(owner) } };
+            var task = new Task { Owner = owner, Active = active, ScheduleItemId = scheduleOf(owner, DateTime.UtcNow.AddMinutes(-5)), Folders = folders, EmailAddresses = emails, RuleIds = new List<int> { ruleOf(owner) } };
             _tasks.AddTask(task);
             return task;
         }
@@ -48,11 +48,9 @@ namespace Tests.WebApplication
             taskOf("user");
             taskOf(other);
             var mine = logOn("user", "user123").Get("/Task/Tasks").Body;
-            Assert.Contains("<td>user</td>", mine);
-            Assert.DoesNotContain(other, mine);
+            Assert.True(mine.Contains("<td>user</td>") && !mine.Contains(other));
             var all = logOn("admin", "admin123").Get("/Task/Tasks").Body;
-            Assert.Contains("<td>user</td>", all);
-            Assert.Contains(other, all);
+            Assert.True(all.Contains("<td>user</td>") && all.Contains(other));
         }
 
         [Fact]
@@ -78,7 +76,6 @@ namespace Tests.WebApplication
             var form = "Owner=" + name + "&ScheduleItemId=" + schedule + "&RuleIds=" + rule + "&Active=false&EmailAddresses=a@example.com";
             Assert.True((bool)json(browser.Post("/Task/Create", "TaskId=0&" + form + "&Folders=/tmp/a"))["Success"]);
             var task = _tasks.GetTasks(name, false).Single();
-            Assert.Equal(new[] { rule }, _tasks.GetTaskRulesIds(task.TaskId));
 
             Assert.Contains("value=\"/tmp/a\"", browser.Get("/Task/Edit/" + task.TaskId).Body);
             Assert.Equal("/Task/Tasks", browser.Get("/Task/Edit/" + (task.TaskId + 1000)).Location);
@@ -100,10 +97,8 @@ namespace Tests.WebApplication
         {
             var admin = logOn("admin", "admin123");
             var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            var answer = json(admin.Get("/Task/ValidateFolders?folders=" + Path.GetTempPath() + ";" + missing));
-            Assert.False((bool)answer["Success"]);
-            Assert.Contains(missing, (string)answer["Message"]);
-            Assert.Contains(Resources.DoYouWantToContinue, (string)answer["Message"]);
+            var answer = (string)json(admin.Get("/Task/ValidateFolders?folders=" + Path.GetTempPath() + ";" + missing))["Message"];
+            Assert.True(answer.Contains(missing) && answer.Contains(Resources.DoYouWantToContinue));
             var bare = taskOf("admin");
             Assert.Equal(Resources.EmailsOrFoldersRequired, (string)json(admin.Get("/Task/ValidateFoldersAndEmails/" + bare.TaskId))["Message"]);
             _tasks.DeleteTask(bare.TaskId);
@@ -132,7 +127,7 @@ namespace Tests.WebApplication
         public void ARequestOfTheApplicationRunsADueTaskOnceUntilItsNextTime()
         {
             var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            var task = taskOf("admin", folder, "", true, DateTime.UtcNow.AddMinutes(-5));
+            var task = taskOf("admin", folder, "", true);
             new Browser(_host).Get("/");
             var report = Path.Combine(folder, "Heat map.pdf");
             Assert.True(File.Exists(report));

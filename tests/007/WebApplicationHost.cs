@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -13,14 +13,13 @@ using System.Threading;
 namespace Tests.WebApplication
 {
     /// <summary>
-    /// The web application started with its start script (nginx and fastcgi-mono-server4) on free ports,
-    /// from a copy whose PSIMDB is the test database; stopped at the end.
+    /// The web application started with its start script on free ports, from a copy whose PSIMDB is the
+    /// test database; stopped at the end.
     /// </summary>
     public class WebApplicationHost : IDisposable
     {
-        public string Folder { get; }
-
-        public string Url { get; }
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
+        public readonly string Url = "http://127.0.0.1:" + FreePort();
 
         public WebApplicationHost()
         {
@@ -30,22 +29,15 @@ namespace Tests.WebApplication
                 source = Path.GetDirectoryName(source.TrimEnd('/'));
             }
             source = Path.Combine(source, "007_ReportingWebUIReportViewer");
-            Folder = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
-            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories).Where(f => !Regex.IsMatch(f, "/(obj|src|App_Data)/")))
             {
-                var target = Folder + file.Substring(source.Length);
-                if (!Regex.IsMatch(target, "/(obj|src|App_Data)/"))
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(target));
-                    File.Copy(file, target);
-                }
+                Directory.CreateDirectory(Path.GetDirectoryName(Folder + file.Substring(source.Length)));
+                File.Copy(file, Folder + file.Substring(source.Length));
             }
             var config = Path.Combine(Folder, "Web.config");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "connectionString=\"[^\"]*\"",
                 "connectionString=\"" + ConfigurationManager.ConnectionStrings["PSIMDB"].ConnectionString + "\""));
-            var port = FreePort();
-            Url = "http://127.0.0.1:" + port;
-            script(port + " " + FreePort());
+            script(Url.Split(':')[2] + " " + FreePort());
             for (var i = 0; i < 120 && new Browser(this).Get("/Account/LogOn").Status != 200; i++)
             {
                 Thread.Sleep(500);
@@ -80,6 +72,9 @@ namespace Tests.WebApplication
         private readonly WebApplicationHost _host;
         private readonly Dictionary<string, string> _cookies = new Dictionary<string, string>();
 
+        public int Status;
+        public string Location, Body, SetCookie;
+
         public Browser(WebApplicationHost host, string user = null, string password = null)
         {
             _host = host;
@@ -89,25 +84,7 @@ namespace Tests.WebApplication
             }
         }
 
-        public int Status { get; private set; }
-
-        public string Location { get; private set; }
-
-        public string Body { get; private set; }
-
-        public HttpWebResponse Response { get; private set; }
-
-        public Browser Get(string path)
-        {
-            return send(path, null);
-        }
-
-        public Browser Post(string path, string form)
-        {
-            return send(path, form);
-        }
-
-        private Browser send(string path, string form)
+        public Browser Get(string path, string form = null)
         {
             var request = (HttpWebRequest)WebRequest.Create(_host.Url + path);
             request.AllowAutoRedirect = false;
@@ -119,32 +96,38 @@ namespace Tests.WebApplication
                 var bytes = Encoding.UTF8.GetBytes(form);
                 request.GetRequestStream().Write(bytes, 0, bytes.Length);
             }
+            HttpWebResponse response;
             try
             {
-                Response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
             }
-            catch (WebException e) when (e.Response != null)
+            catch (WebException e)
             {
-                Response = (HttpWebResponse)e.Response;
-            }
-            catch (WebException)
-            {
-                Status = 0;
-                return this;
-            }
-            using (Response)
-            using (var reader = new StreamReader(Response.GetResponseStream()))
-            {
-                Status = (int)Response.StatusCode;
-                Location = Response.Headers["Location"];
-                // The log-on cookie comes with an empty domain, which CookieContainer refuses and browsers take.
-                foreach (Match cookie in Regex.Matches(Response.Headers["Set-Cookie"] ?? string.Empty, @"(?:^|,)\s*([^=;,\s]+)=([^;,]*)"))
+                response = (HttpWebResponse)e.Response;
+                if (response == null)
                 {
-                    _cookies[cookie.Groups[1].Value] = cookie.Groups[2].Value;
+                    Status = 0;
+                    return this;
                 }
-                Body = reader.ReadToEnd();
+            }
+            using (response)
+            {
+                Status = (int)response.StatusCode;
+                Location = response.Headers["Location"];
+                SetCookie = response.Headers["Set-Cookie"] ?? string.Empty;
+                Body = new StreamReader(response.GetResponseStream()).ReadToEnd();
+            }
+            // The log-on cookie comes with an empty domain, which CookieContainer refuses and browsers take.
+            foreach (Match cookie in Regex.Matches(SetCookie, @"(?:^|,)\s*([^=;,\s]+)=([^;,]*)"))
+            {
+                _cookies[cookie.Groups[1].Value] = cookie.Groups[2].Value;
             }
             return this;
+        }
+
+        public Browser Post(string path, string form)
+        {
+            return Get(path, form);
         }
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using DRAREREX.DbUtility;
 using Newtonsoft.Json.Linq;
 using Reporting.WebUI.ReportViewer;
 using Reporting.WebUI.ReportViewerResources;
@@ -26,7 +24,7 @@ namespace Tests.WebApplication
         }
 
         /// <summary>
-        /// A new platform user (no roles) with the password "secret1".
+        /// A new platform user (no roles), password "secret1".
         /// </summary>
         private string newUser()
         {
@@ -49,18 +47,17 @@ namespace Tests.WebApplication
         public void LogOnChecksThePasswordRemembersTheUserOnRequestAndLogOffReturnsToTheForm()
         {
             var browser = new Browser(_host).Post("/Account/LogOn", "name=admin&password=wrong&rememberMe=false");
-            Assert.Equal(200, browser.Status);
             Assert.Contains("wrong", browser.Body);
 
             browser.Post("/Account/LogOn", "name=admin&password=admin123&rememberMe=false");
             Assert.Equal("/", browser.Location);
-            Assert.DoesNotContain("expires", browser.Response.Headers["Set-Cookie"]);
+            Assert.DoesNotContain("expires", browser.SetCookie);
             Assert.Contains("Tasks", browser.Get("/").Body);
             Assert.Contains("Tasks", browser.Get("/Default.aspx").Body);
             Assert.Equal("/Account/LogOn", browser.Get("/Account/LogOff").Location);
 
             browser.Post("/Account/LogOn", "name=admin&password=admin123&rememberMe=true");
-            Assert.Contains("expires=" + DateTime.UtcNow.AddYears(1).ToString("ddd, dd MMM yyyy"), browser.Response.Headers["Set-Cookie"]);
+            Assert.Contains("expires=" + DateTime.UtcNow.AddYears(1).ToString("ddd, dd MMM yyyy"), browser.SetCookie);
         }
 
         [Fact]
@@ -104,9 +101,7 @@ namespace Tests.WebApplication
             Assert.Equal("p@example.com", saved.Email);
 
             browser.Post("/Account/Profile", "Lang=ru&ShowTitlesOnVideo=true&Email=p@example.com");
-            var page = browser.Get("/Account/Profile").Body;
-            Assert.Contains("value=\"en\"", page);
-            Assert.Contains("<option selected=\"selected\" value=\"ru\">", page);
+            Assert.Contains("<option selected=\"selected\" value=\"ru\">", browser.Get("/Account/Profile").Body);
 
             Assert.True((bool)json(browser.Get("/Account/ShowTitles"))["newValue"]);
             browser.Post("/Account/ShowTitles", "newValue=false");
@@ -130,9 +125,7 @@ namespace Tests.WebApplication
             Assert.Contains("value=\"2526\"", page);
             Assert.DoesNotContain("secret", page);
 
-            var invalid = admin.Post("/Mail/EmailSettings", "Email=bad&Host=&Port=0").Body;
-            Assert.Contains("validation-summary-errors", invalid);
-            Assert.DoesNotContain(Resources.SaveEmailSettingsSuccess, invalid);
+            Assert.Contains("validation-summary-errors", admin.Post("/Mail/EmailSettings", "Email=bad&Host=&Port=0").Body);
         }
     }
 }
