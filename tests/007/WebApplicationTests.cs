@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using Newtonsoft.Json.Linq;
 using Reporting.WebUI.ReportViewer;
 using Reporting.WebUI.ReportViewerResources;
@@ -109,6 +110,16 @@ namespace Tests.WebApplication
 
             Assert.Equal("/", browser.Get("/Account/ChangeCulture?lang=en&returnUrl=http://elsewhere.example/").Location);
             Assert.Equal("en", ReportSystemProfile.ForUser(name).Lang);
+        }
+
+        [Fact]
+        public void APlugInsControllerIsRefusedByTheLicenceAndTheApplicationsOwnAreNot()
+        {
+            var admin = logOn("admin", "admin123");
+            var refused = admin.Get("/WorkTimeSettings/GetDepartmentsForUser?username=admin");
+            Assert.Equal(500, refused.Status);
+            Assert.Contains(WebUtility.HtmlEncode(Resources.InvalidLicense), refused.Body);
+            Assert.Equal(200, admin.Get("/Task/Tasks").Status);
         }
 
         [Fact]
