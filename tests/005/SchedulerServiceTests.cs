@@ -28,7 +28,7 @@ namespace Tests.SchedulerService
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;
             var config = File.ReadAllText(exe + ".config")
                 .Replace("RepeatInterval=\"60000\"", "RepeatInterval=\"400\"")
-                .Replace("http://127.0.0.1:8080/Reports", "http://127.0.0.1:" + port + "/Reports");
+                .Replace("http://127.0.0.1:8080/", "http://127.0.0.1:" + port + "/");
             File.WriteAllText(Path.Combine(dir, Path.GetFileName(exe) + ".config"), config);
 
             var requests = 0;
