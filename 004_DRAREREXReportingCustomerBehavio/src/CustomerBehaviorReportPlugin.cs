@@ -1,6 +1,5 @@
 using Axxon.Reporting.Plugin;
 using Axxon.Reporting.Plugin.Licensing;
-using Axxon.Reporting.Plugin.Settings;
 
 namespace DRAREREX.Reporting.CustomerBehaviorPlugin
 {
@@ -8,21 +7,11 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin
     /// The CustomerBehavior plug-in as the web application knows it: its name, licence feature and configuration.
     /// </summary>
     [License(IntellectName = "CUSTOMER_BEHAVIOR_REPORT")]
-    public class CustomerBehaviorReportPlugin : IPlugin
+    public class CustomerBehaviorReportPlugin : PluginBase
     {
-        public string Name
+        public CustomerBehaviorReportPlugin()
+            : base("CustomerBehavior")
         {
-            get { return "CustomerBehavior"; }
-        }
-
-        /// <summary>
-        /// The configuration last applied to the plug-in.
-        /// </summary>
-        public PluginConfiguration Configuration { get; private set; }
-
-        public void Apply(PluginConfiguration configuration)
-        {
-            Configuration = configuration;
         }
     }
 }

@@ -14,6 +14,29 @@ namespace Axxon.Reporting.Plugin
     }
 
     /// <summary>
+    /// What every plug-in class does alike: it keeps its name and the configuration last applied to it.
+    /// </summary>
+    public abstract class PluginBase : IPlugin
+    {
+        protected PluginBase(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+
+        /// <summary>
+        /// The configuration last applied to the plug-in.
+        /// </summary>
+        public PluginConfiguration Configuration { get; private set; }
+
+        public void Apply(PluginConfiguration configuration)
+        {
+            Configuration = configuration;
+        }
+    }
+
+    /// <summary>
     /// Gives the plug-ins the application has.
     /// </summary>
     public interface IPluginProvider
