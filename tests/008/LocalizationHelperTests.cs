@@ -8,7 +8,7 @@ namespace Tests.ReportViewerResources
     public class LocalizationHelperTests
     {
         [Fact]
-        public void GivesTheTranslationForTheUICultureOrTheKey()
+        public void GivesTheTranslationForTheUICultureOrTheDefaultLanguageOrTheKey()
         {
             var before = Thread.CurrentThread.CurrentUICulture;
             try
@@ -18,8 +18,8 @@ namespace Tests.ReportViewerResources
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
                 Assert.Equal("Cancelled", LocalizationHelper1.GetLocalizedName("IncidentManagerReports", "ResolutionCancelled"));
                 Assert.Equal("NoSuchKey", LocalizationHelper1.GetLocalizedName("IncidentManagerReports", "NoSuchKey"));
-                Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
-                Assert.Equal("ResolutionCancelled", LocalizationHelper1.GetLocalizedName("IncidentManagerReports", "ResolutionCancelled"));
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.InvariantCulture;
+                Assert.Equal("Cancelled", LocalizationHelper1.GetLocalizedName("IncidentManagerReports", "ResolutionCancelled"));
             }
             finally
             {

@@ -49,7 +49,7 @@ namespace DRAREREX.Localization
 
         /// <summary>
         /// The translation of the key in the section, in the culture's language or its parent
-        /// language; null when there is none.
+        /// language, else in the default language (the first offered); null when the key isn't there.
         /// </summary>
         public string GetString(string section, string key)
         {
@@ -63,7 +63,8 @@ namespace DRAREREX.Localization
                 return null;
             }
             var text = entry.Attributes().FirstOrDefault(a => a.Name.LocalName == culture.Name)
-                ?? entry.Attributes().FirstOrDefault(a => a.Name.LocalName == culture.TwoLetterISOLanguageName);
+                ?? entry.Attributes().FirstOrDefault(a => a.Name.LocalName == culture.TwoLetterISOLanguageName)
+                ?? entry.Attribute(Languages.First());
             return (string)text;
         }
 
