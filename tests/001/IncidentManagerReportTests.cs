@@ -49,18 +49,27 @@ namespace Tests.IncidentManager
  {""incident"": {""datetime"": ""2026-01-10T10:00:00Z"", ""slave_id"": ""SLAVE-A"", ""objid"": ""2"", ""objtype"": ""CAM"", ""action"": ""DISARM"", ""resolution"": 0},
   ""incident_hl"": [{""operator_guid"": """ + Smirnova + @"""}]}]}}");
             var port = freePort();
+            _server = startServer(data, port);
+            setUrl(port);
+        }
+
+        /// <summary>
+        /// Starts the incident server stand-in on 127.0.0.1:port with the data folder; returns once it listens.
+        /// </summary>
+        internal static Process startServer(string data, int port)
+        {
             var root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Back-end.sln")))
             {
                 root = Path.GetDirectoryName(root);
             }
-            _server = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"",
+            var server = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" --port {1} --data \"{2}\"",
                 Path.Combine(root, "stubs/IncidentServer/bin/Debug/net10.0/IncidentServerStandIn.dll"), port, data)) { UseShellExecute = false });
             for (var client = new TcpClient(); !client.Connected; Thread.Sleep(100))
             {
                 try { client.Connect("127.0.0.1", port); } catch (SocketException) { }
             }
-            setUrl(port);
+            return server;
         }
 
         public void Dispose()
@@ -154,10 +163,10 @@ namespace Tests.IncidentManager
             Assert.Equal(from + " " + to, period.GetFrom(generated).ToString("yyyy-MM-dd HH:mm") + " " + period.GetTo(generated).ToString("yyyy-MM-dd HH:mm"));
         }
 
-        private ReportBase report(string name, string[] operators, DateTime from, DateTime to)
+        internal static ReportBase report(string name, string[] operators, DateTime from, DateTime to)
         {
             var type = Type.GetType("DRAREREX.Reporting.IncidentManager.Reports." + name + ", DRAREREX.Reporting.IncidentManager");
-            var report = (ReportBase)Activator.CreateInstance(type, _storage);
+            var report = (ReportBase)Activator.CreateInstance(type, new CommonPluginStorage());
             set(report, "Operators", operators);
             set(report, "Period", new DateTimePeriod { CurrentPeriodType = DatePeriodType.Custom, From = from, To = to });
             return report;

@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization.Formatters.Binary;
+using Axxon.Reporting.Plugin;
+using Axxon.Reporting.Plugin.Attributes;
 using DRAREREX.DbUtility;
 using DRAREREX.DbUtility.Entities;
 using DRAREREX.Reporting.CustomerBehaviorPlugin.Models;
 using Reporting.WebUI.ReportViewerResources;
+using Tests.IncidentManager;
 using Tests.Support;
 using Xunit;
 
@@ -23,14 +27,15 @@ namespace Tests.WebApplication
         }
 
         /// <summary>
-        /// A rule of the owner that runs the heat-map report (004) for no detectors.
+        /// A rule of the owner that runs the report, by default the heat-map report (004) for no detectors.
         /// </summary>
-        private int ruleOf(string owner)
+        private int ruleOf(string owner, string name = "Heat map", ReportBase report = null)
         {
+            report = report ?? new HeatMapReport { SourceDescriptors = new List<string>() };
             var parameters = new MemoryStream();
-            new BinaryFormatter().Serialize(parameters, new HeatMapReport { SourceDescriptors = new List<string>() });
-            _db.Execute("INSERT INTO ReportRule (Owner, Name, Description, ReportGuid, Parameters) VALUES (@p0, 'Heat map', 'Weekly', @p1, @p2)",
-                owner, new Guid("AB22FAD4-1076-43F0-B7D7-77354127EC4C"), parameters.ToArray());
+            new BinaryFormatter().Serialize(parameters, report);
+            _db.Execute("INSERT INTO ReportRule (Owner, Name, Description, ReportGuid, Parameters) VALUES (@p0, @p1, 'Weekly', @p2, @p3)",
+                owner, name, new Guid(report.GetType().GetCustomAttribute<ReportMetadataAttribute>().Guid), parameters.ToArray());
             return _tasks.GetRules(owner, false).Max(r => r.RuleId);
         }
 
@@ -107,16 +112,25 @@ namespace Tests.WebApplication
         [Fact]
         public void ExecuteNowPutsEachRulesReportIntoTheFoldersAndMailsIt()
         {
+            var incidents = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            File.WriteAllText(Path.Combine(incidents, "incidents.json"), @"{""servers"": {""1"": [{""incident"": {""datetime"": ""2026-01-10T08:00:00Z"",
+ ""slave_id"": ""SLAVE-A"", ""objid"": ""1"", ""objtype"": ""CAM"", ""action"": ""MD_START"", ""resolution"": 2}, ""incident_hl"": []}]}}");
             using (var smtp = new SmtpReceiver())
             {
                 var admin = logOn("admin", "admin123");
                 admin.Post("/Mail/EmailSettings", "Email=reports@example.com&Host=127.0.0.1&Port=" + smtp.Port + "&EnableSSL=false&AddMailBody=true");
                 var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
                 var task = taskOf("admin", folder, "a@example.com");
+                task.RuleIds.Add(ruleOf("admin", "Incidents", IncidentManagerReportTests.report("IncidentManagerReport", null, new DateTime(2026, 1, 9), new DateTime(2026, 1, 11))));
+                _tasks.UpdateTask(task);
 
-                Assert.True((bool)json(admin.Get("/Task/Execute/" + task.TaskId))["Success"]);
+                var server = IncidentManagerReportTests.startServer(incidents, _host.IncidentPort);
+                var answer = json(admin.Get("/Task/Execute/" + task.TaskId));
+                server.Kill();
+                Assert.True((bool)answer["Success"]);
                 Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(folder, "Heat map.pdf")));
-                Assert.Contains("Heat map.pdf", smtp.Messages.Single());
+                Assert.Contains("SLAVE-A | Entrance camera | Motion detected | Processed", File.ReadAllText(Path.Combine(folder, "Incidents.pdf")));
+                Assert.True(smtp.Messages.Single().Contains("Heat map.pdf") && smtp.Messages.Single().Contains("Incidents.pdf"));
                 Assert.NotNull(_tasks.GetTask(task.TaskId).LastRunTime);
                 Assert.Equal("Task not found", (string)json(admin.Get("/Task/Execute/" + (task.TaskId + 1000)))["Error"]);
                 _tasks.DeleteTask(task.TaskId);

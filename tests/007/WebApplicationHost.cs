@@ -14,12 +14,13 @@ namespace Tests.WebApplication
 {
     /// <summary>
     /// The web application started with its start script on free ports, from a copy whose PSIMDB is the
-    /// test database; stopped at the end.
+    /// test database and whose ManagerIncidentUrl is 127.0.0.1:IncidentPort; stopped at the end.
     /// </summary>
     public class WebApplicationHost : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
         public readonly string Url = "http://127.0.0.1:" + FreePort();
+        public readonly int IncidentPort = FreePort();
 
         public WebApplicationHost()
         {
@@ -36,7 +37,7 @@ namespace Tests.WebApplication
             }
             var config = Path.Combine(Folder, "Web.config");
             File.WriteAllText(config, Regex.Replace(File.ReadAllText(config), "connectionString=\"[^\"]*\"",
-                "connectionString=\"" + ConfigurationManager.ConnectionStrings["PSIMDB"].ConnectionString + "\""));
+                "connectionString=\"" + ConfigurationManager.ConnectionStrings["PSIMDB"].ConnectionString + "\"").Replace("127.0.0.1:5080", "127.0.0.1:" + IncidentPort));
             script(Url.Split(':')[2] + " " + FreePort());
             for (var i = 0; i < 120 && new Browser(this).Get("/Account/LogOn").Status != 200; i++)
             {
