@@ -212,10 +212,8 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
                     // The extras column lists the picture names built above, joined by commas. It
                     // is empty when the line had no image ids.
                     i.extras = i.images == null ? "" : string.Join(", ", i.image_list.Select(img => { return img.name; }));
-                    // History lines without a time of their own take the incident's time. That
-                    // fallback is taken from the raw incident field, not from the converted
-                    // item.datetime.
-                    i.line_datetime = i.line_datetime.HasValue ? TimeZoneInfo.ConvertTimeFromUtc(i.line_datetime.Value, TimeZoneInfo.Local) : item.incident.datetime;
+                    // History lines without a time of their own take the incident's time.
+                    i.line_datetime = i.line_datetime.HasValue ? TimeZoneInfo.ConvertTimeFromUtc(i.line_datetime.Value, TimeZoneInfo.Local) : item.datetime;
                 });
                 item.incident_hl = incidents.ToArray();
             }
