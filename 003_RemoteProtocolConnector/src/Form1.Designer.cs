@@ -187,7 +187,7 @@ namespace RemoteProtocolConnector
             this.lblSetCommandTimeOut.Name = "lblSetCommandTimeOut";
             this.lblSetCommandTimeOut.Size = new System.Drawing.Size(151, 13);
             this.lblSetCommandTimeOut.TabIndex = 17;
-            this.lblSetCommandTimeOut.Text = "Timeout on movie events (ms):";
+            this.lblSetCommandTimeOut.Text = "Timeout on movie events (s):";
             // 
             // nudInsertTimeOut
             // 

@@ -94,7 +94,7 @@ namespace RemoteProtocolConnector
 
         public String CreateLinks(String commonСonnectionString, String protocolConnectionString,Boolean reverseConnect)
         {
-            if (commonСonnectionString == null || protocolConnectionString == null)
+            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null \r\n";
             }
@@ -188,7 +188,7 @@ namespace RemoteProtocolConnector
         public String CreateSynonymsIntToProt(String commonСonnectionString, String protocolConnectionString)
         {
             String res = "";
-            if (commonСonnectionString == null || protocolConnectionString == null)
+            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null\r\n";
             }
@@ -240,7 +240,7 @@ namespace RemoteProtocolConnector
         {
             String res="";
             if (!File.Exists(@"psimtriggers.wta")) { return "triggers.wta not found\r\n"; }
-            if (commonСonnectionString == null || protocolConnectionString == null)
+            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null\r\n";
             }

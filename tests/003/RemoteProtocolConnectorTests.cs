@@ -83,7 +83,7 @@ namespace Tests.RemoteProtocol
         }
 
         [Fact]
-        public void NoCatalogMakesNoSynonymAndNoTriggerFileIsReported()
+        public void NoCatalogMakesNoSynonymAndAnEmptyConnectionStringOrNoTriggerFileIsReported()
         {
             var updater = Activator.CreateInstance(typeof(Form1).Assembly.GetType("RemoteProtocolConnector.UpdateDB"), true);
             Func<string, string, string, string> call = (step, common, protocol) =>
@@ -93,6 +93,7 @@ namespace Tests.RemoteProtocol
 
             Assert.Equal("", call("CreateSynonymsIntToProt", catalog, noCatalog));
             Assert.Equal("", Query(catalog, "SELECT name FROM sysobjects WHERE xtype = 'SN'"));
+            Assert.Equal("Server Connection - fail: Connection strings can not be empty or null\r\n", call("CreateSynonymsIntToProt", "", catalog));
             File.Delete("psimtriggers.wta");
             Assert.Equal("triggers.wta not found\r\n", call("CreateSynonymsProtocolToCommon", catalog, catalog));
         }
