@@ -94,7 +94,29 @@ namespace Tests.WebApplication
             Assert.InRange(task.LastActivationTime.Value, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow.AddMinutes(1));
 
             browser.Get("/Task/Delete/" + task.TaskId);
+            Assert.NotNull(_tasks.GetTask(task.TaskId));
+            browser.Post("/Task/Delete/" + task.TaskId, "");
             Assert.Null(_tasks.GetTask(task.TaskId));
+        }
+
+        [Fact]
+        public void AnotherUsersTaskIsNeitherRunEditedSwitchedNorDeleted()
+        {
+            var name = newUser();
+            var mine = taskOf(name);
+            var task = taskOf("user");
+            var other = logOn(name);
+            var form = "&Owner=user&ScheduleItemId=" + task.ScheduleItemId + "&Active=false&Folders=/tmp/b";
+
+            Assert.Equal("Task not found", (string)json(other.Get("/Task/Execute/" + task.TaskId))["Error"]);
+            Assert.False((bool)json(other.Post("/Task/Edit/" + task.TaskId, "TaskId=" + task.TaskId + form))["Success"]);
+            other.Post("/Task/Edit/" + mine.TaskId, "TaskId=" + task.TaskId + form);
+            Assert.False((bool)json(other.Get("/Task/ToggleActive/" + task.TaskId))["Success"]);
+            Assert.False((bool)json(other.Post("/Task/Delete/" + task.TaskId, ""))["Success"]);
+            task = _tasks.GetTask(task.TaskId);
+            Assert.True(task.Folders == "" && !task.Active);
+            _tasks.DeleteTask(task.TaskId);
+            _tasks.DeleteTask(mine.TaskId);
         }
 
         [Fact]

@@ -51,6 +51,12 @@ namespace Reporting.WebUI.ReportViewer.Controllers
               return Roles.IsUserInRole("Administrator");
         }
 
+        //Return true if the task is the user's own or the user has Administrator role
+        private bool isOwnTask(int id)
+        {
+            return _reportProvider.GetTasks(userName, isAdmin()).Any(i => i.TaskId == id);
+        }
+
         [AcceptVerbs(HttpVerbs.Get)]
         public ActionResult Tasks()
         {
@@ -169,7 +175,7 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         public ActionResult Execute(int id)
         {
             var task = _taskProvider.GetTask(id);
-            if (task == null)
+            if (task == null || !isOwnTask(id))
             {
                 Log.Error("Requested task not found. taskId = {0}", id);
                 return Json(new {Success = false, TaskId = id, Error = "Task not found"}, JsonRequestBehavior.AllowGet);
@@ -207,6 +213,11 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         {
             try
             {
+                if (!isOwnTask(id))
+                {
+                    return Json(new {Success = false, TaskId = id});
+                }
+                newTask.TaskId = id;
                 _reportProvider.UpdateTask(newTask);
                 return Json(new {Success = true, TaskId = id});
             }
@@ -234,10 +245,10 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         //
         // AJAX: /Task/Delete/5
 
-        [AcceptVerbs(HttpVerbs.Get)]
+        [AcceptVerbs(HttpVerbs.Post)]
         public JsonResult Delete(int id)
         {
-            if (tryDelete(id))
+            if (isOwnTask(id) && tryDelete(id))
             {
                 Log.Debug(string.Format("Deleted task {0}", id));
                 return Json(new { Success = true, TaskId = id }, JsonRequestBehavior.AllowGet);
@@ -254,7 +265,7 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         {
             try
             {
-                var curTask = _reportProvider.GetTask(id);
+                var curTask = _reportProvider.GetTasks(userName, isAdmin()).Single(i => i.TaskId == id);
                 curTask.Active = !curTask.Active;
                 if (curTask.Active)
                 {
