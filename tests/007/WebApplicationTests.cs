@@ -59,6 +59,14 @@ namespace Tests.WebApplication
 
             browser.Post("/Account/LogOn", "name=admin&password=admin123&rememberMe=true");
             Assert.Contains("expires=" + DateTime.UtcNow.AddYears(1).ToString("ddd, dd MMM yyyy"), browser.SetCookie);
+
+            // The ticket carries no password: a longer one makes no longer cookie.
+            var name = newUser();
+            var password = new string('p', 90);
+            browser = logOn(name);
+            var length = browser.SetCookie.Length;
+            browser.Post("/Account/ChangePassword", "OldPassword=secret1&NewPassword=" + password + "&ConfirmPassword=" + password);
+            Assert.Equal(length, logOn(name, password).SetCookie.Length);
         }
 
         [Fact]

@@ -122,14 +122,14 @@ namespace Reporting.WebUI.ReportViewer.Controllers
             return View();
         }
 
-        private HttpCookie getAuthCookieWithTimeout(string name, string password, bool rememberTicket, double timeout)
+        private HttpCookie getAuthCookieWithTimeout(string name, bool rememberTicket, double timeout)
         {
             var authTicket = new FormsAuthenticationTicket(
                 1,
                 name,
                 DateTime.Now,
                 DateTime.Now.AddMinutes(timeout),
-                rememberTicket, password,
+                rememberTicket, string.Empty,
                 FormsAuthentication.FormsCookiePath);
 
             {
@@ -168,11 +168,11 @@ namespace Reporting.WebUI.ReportViewer.Controllers
                 if (rememberMe)
                 {
                     double timeout = 525600; // 365 days
-                    Response.Cookies.Add(getAuthCookieWithTimeout(user.UserName, password, rememberMe, timeout));
+                    Response.Cookies.Add(getAuthCookieWithTimeout(user.UserName, rememberMe, timeout));
                 }
                 else
                 {
-                    Response.Cookies.Add(getAuthCookieWithTimeout(user.UserName, password, false, 10));
+                    Response.Cookies.Add(getAuthCookieWithTimeout(user.UserName, false, 10));
                 }
                 Response.Cookies.Add(new HttpCookie("isEmbeddedMode", "false"));
                 return RedirectToAction("Index", "MultiReport");
@@ -194,7 +194,7 @@ namespace Reporting.WebUI.ReportViewer.Controllers
 
             if (provider != null && provider.ValidateUserByPasswordHash(name, passwordHash))
             {
-                Response.Cookies.Add(getAuthCookieWithTimeout(name, passwordHash, false, 10));
+                Response.Cookies.Add(getAuthCookieWithTimeout(name, false, 10));
 
                 if (!string.IsNullOrEmpty(lang))
                 {
@@ -278,8 +278,9 @@ namespace Reporting.WebUI.ReportViewer.Controllers
                     changePasswordSucceeded = Membership.Provider.ChangePassword(
                         User.Identity.Name, model.OldPassword, model.NewPassword);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Log.Error(ex, "Change password failed.");
                     changePasswordSucceeded = false;
                 }
             }
