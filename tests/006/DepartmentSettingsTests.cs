@@ -100,13 +100,16 @@ namespace Tests.Departments
         }
 
         [Fact]
-        public void EmptyListKeepsThePreviousChoice()
+        public void AnEmptyOrMissingListClearsThePreviousChoice()
         {
             var controller = new WorkTimeSettingsController();
-            controller.SaveDepartmentsForUser("keeper", new[] { "DEP:t3" });
+            foreach (var none in new[] { new string[0], null })
+            {
+                controller.SaveDepartmentsForUser("clearer", new[] { "DEP:t3" });
 
-            Assert.Equal(true, ((JsonResult)controller.SaveDepartmentsForUser("keeper", new string[0])).Data);
-            Assert.Equal(new[] { "t3" }, PersonsAndDepartments.GetInstance().Operatorses["keeper"][PluginType.WorkTimeManager].DepartmentsIds);
+                Assert.Equal(true, ((JsonResult)controller.SaveDepartmentsForUser("clearer", none)).Data);
+                Assert.Null(PersonsAndDepartments.GetInstance().Operatorses["clearer"][PluginType.WorkTimeManager].DepartmentsIds);
+            }
         }
 
         [Fact]

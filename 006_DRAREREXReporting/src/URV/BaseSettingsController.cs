@@ -53,23 +53,21 @@ namespace DRAREREX.Reporting.URV
         {
             if (username == "rs" || username == "anonymous")
                 return Json(new {error = SharpShooterMultiLanguage.GetInstance(null).GetString("Shared", "Error:1") });
-            if (departments.Any())
-            {
-                if (sectionReport == PluginType.AccessManager)
-                    AccessManagerStorage.GetInstance().SaveAMDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
+            departments = departments ?? new string[0];
+            if (sectionReport == PluginType.AccessManager)
+                AccessManagerStorage.GetInstance().SaveAMDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
+            else
+                if (sectionReport == PluginType.PeopleCounter)
+                    PeopleCounterStorage.GetInstance().SavePCDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
                 else
-                    if (sectionReport == PluginType.PeopleCounter)
-                        PeopleCounterStorage.GetInstance().SavePCDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
+                    if (sectionReport == PluginType.SectionReport)
+                    {
+                        var commonReportsStorage =
+                            new CommonReportsStorage(DBSettings.PSIMDB);
+                        commonReportsStorage.SaveCommonDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
+                    }                            
                     else
-                        if (sectionReport == PluginType.SectionReport)
-                        {
-                            var commonReportsStorage =
-                                new CommonReportsStorage(DBSettings.PSIMDB);
-                            commonReportsStorage.SaveCommonDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
-                        }                            
-                        else
-                            WorkTimeStorageNew.GetInstance().SaveWTDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
-            }
+                        WorkTimeStorageNew.GetInstance().SaveWTDepartmentsForUser(username, departments.Distinct().Select(s => s.Replace("DEP:", "")).ToArray());
 
             PersonsAndDepartments.GetInstance().Update();
             return Json(true);
