@@ -19,6 +19,10 @@ namespace RemoteProtocolConnector
             {
                 String resourceName = new AssemblyName(args.Name).Name + ".dll";
                 var resource = Array.Find(GetType().Assembly.GetManifestResourceNames(), element => element.EndsWith(resourceName));
+                if (resource == null)
+                {
+                    return null;
+                }
 
                 using (var stream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(resource))
                 {

@@ -330,28 +330,34 @@ namespace RemoteProtocolConnector
                     "[time2], "+
                     "[owner], "+ 
                     "[pk]");
-                // This runs on the common database, where Protocol is the synonym and Protocol_old
-                // the renamed local table.
-                using (SqlConnection sqlConn = new SqlConnection())
+                try
                 {
-                    sqlConn.ConnectionString = ICS.ConnectionString;
-                    sqlConn.Open();
-                    var sqlComand = new SqlCommand(copyProtocolEvents, sqlConn);
-                    // CommandTimeout is in seconds and 0 means no limit. The default of 500 gives
-                    // 500 seconds.
-                    sqlComand.CommandTimeout = timeout;
-                    sqlComand.ExecuteNonQuery();
-                    sqlConn.Close();
+                    // This runs on the common database, where Protocol is the synonym and Protocol_old
+                    // the renamed local table.
+                    using (SqlConnection sqlConn = new SqlConnection())
+                    {
+                        sqlConn.ConnectionString = ICS.ConnectionString;
+                        sqlConn.Open();
+                        var sqlComand = new SqlCommand(copyProtocolEvents, sqlConn);
+                        // CommandTimeout is in seconds and 0 means no limit. The default of 500 gives
+                        // 500 seconds.
+                        sqlComand.CommandTimeout = timeout;
+                        sqlComand.ExecuteNonQuery();
+                        sqlConn.Close();
+                    }
+                    res+="Events have been moved\r\n";
                 }
-                res+="Events have been moved\r\n";
-                using (SqlConnection sqlConn = new SqlConnection())
+                finally
                 {
-                    sqlConn.ConnectionString = PCS.ConnectionString;
-                    sqlConn.Open();
-                    var sqlComand = new SqlCommand("ENABLE TRIGGER all on Protocol", sqlConn);
-                    sqlComand.ExecuteNonQuery();
+                    using (SqlConnection sqlConn = new SqlConnection())
+                    {
+                        sqlConn.ConnectionString = PCS.ConnectionString;
+                        sqlConn.Open();
+                        var sqlComand = new SqlCommand("ENABLE TRIGGER all on Protocol", sqlConn);
+                        sqlComand.ExecuteNonQuery();
+                    }
+                    res+="Triggers enabled - ok\r\n";
                 }
-                res+="Triggers enabled - ok\r\n";
             }
             catch (Exception e)
             {

@@ -66,6 +66,8 @@ namespace Tests.RemoteProtocol
             {
                 Assert.Equal(common, ((TextBox)Field(form, "tbxConnectionString")).Text);
                 Assert.Contains("PSIM_Protocol", ((TextBox)Field(form, "tbxProtocolCS")).Text);
+                // An assembly it doesn't embed is left to the runtime.
+                Assert.Throws<FileNotFoundException>(() => Assembly.Load("NoSuchAssembly"));
             }
         }
 
@@ -96,6 +98,21 @@ namespace Tests.RemoteProtocol
             Assert.Equal("Server Connection - fail: Connection strings can not be empty or null\r\n", call("CreateSynonymsIntToProt", "", catalog));
             File.Delete("psimtriggers.wta");
             Assert.Equal("triggers.wta not found\r\n", call("CreateSynonymsProtocolToCommon", catalog, catalog));
+        }
+
+        [Fact]
+        public void AFailedCopyOfTheOldEventsEnablesTheTriggersAgain()
+        {
+            var updater = Activator.CreateInstance(typeof(Form1).Assembly.GetType("RemoteProtocolConnector.UpdateDB"), true);
+            var protocol = _sql.ConnectionString.Replace("intellect", "rpc_copy");
+            Query(protocol, "CREATE TABLE Protocol (objid varchar(10), time datetime, time2 datetime, pk varchar(36))");
+            updater.GetType().GetMethod("CreateSynonymsProtocolToCommon").Invoke(updater, new object[] { "Data Source=x", protocol });
+
+            var log = (string)updater.GetType().GetMethod("MovieOldEvents").Invoke(updater, new object[] { protocol, protocol, 5 });
+
+            Assert.DoesNotContain("Events have been moved", log);
+            Query(protocol, "INSERT INTO Protocol (objid, time, pk) VALUES ('1', '2024-01-01 10:00:00', 'a')");
+            Assert.Equal("1:10:00", Query(protocol, "SELECT objid, time2 FROM Protocol"));
         }
 
         private static string Start(string common, string protocol, params string[] ticked)
@@ -132,11 +149,6 @@ namespace Tests.RemoteProtocol
 
         public void Dispose()
         {
-            // Form1 adds an assembly resolver that throws for names it doesn't embed: take it off again.
-            var resolve = typeof(AppDomain).GetFields(Any).First(f => f.FieldType == typeof(ResolveEventHandler) && f.Name.Contains("AssemblyResolve"));
-            foreach (var handler in ((Delegate)resolve.GetValue(AppDomain.CurrentDomain))?.GetInvocationList() ?? new Delegate[0])
-                if (handler.Method.DeclaringType.Assembly == typeof(Form1).Assembly)
-                    AppDomain.CurrentDomain.AssemblyResolve -= (ResolveEventHandler)handler;
             Environment.CurrentDirectory = _home;
             Directory.Delete(_dir, true);
         }
