@@ -31,8 +31,9 @@ namespace Reporting.SchedulerService {
     void ProjectInstaller_Committed(object sender, InstallEventArgs e) {
       // Must match the ServiceName set on serviceInstaller1, or Start fails because no such
       // service exists.
-      ServiceController controller = new ServiceController(StarterService.STARTER_SERVICE_NAME);
-      controller.Start();
+      using (ServiceController controller = new ServiceController(StarterService.STARTER_SERVICE_NAME)) {
+        controller.Start();
+      }
     }
 
     /// <summary> 

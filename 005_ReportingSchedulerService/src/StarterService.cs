@@ -114,16 +114,20 @@ namespace Reporting.SchedulerService {
         try
         {
             string url = StarterServiceConfigSection.Instance.Url;
-            WebClient httpClient = new WebClient();
-            Uri uri = new Uri(url);
-            // The response body is discarded; only the server-side effect of the request matters.
-            httpClient.DownloadString(uri);
+            using (WebClient httpClient = new WebClient())
+            {
+                Uri uri = new Uri(url);
+                // The response body is discarded; only the server-side effect of the request matters.
+                httpClient.DownloadString(uri);
+            }
         }
-        catch (WebException)
+        catch (WebException ex)
         {
+            EventLog.WriteEntry(ex.Message, EventLogEntryType.Warning);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            EventLog.WriteEntry(ex.ToString(), EventLogEntryType.Error);
         }
     }
     #endregion

@@ -256,9 +256,12 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
             // no matching resource leaves the stream null.
             var regKEY = "DRAREREX.Reporting.IncidentManager." + templateKey;
             var executingAssembly = Assembly.GetExecutingAssembly();
-            var stream = executingAssembly.GetManifestResourceStream(regKEY);
-            string templateContent = new StreamReader(stream).ReadToEnd();
-            return templateContent;
+            using (var stream = executingAssembly.GetManifestResourceStream(regKEY))
+            using (var reader = new StreamReader(stream))
+            {
+                string templateContent = reader.ReadToEnd();
+                return templateContent;
+            }
         }
 
         protected override IEnumerable<IReportFormat> GetAvailableFormats()

@@ -111,9 +111,12 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
         {
             var resource = "DRAREREX.Reporting.CustomerBehaviorPlugin." + templateKey;
             var _assembly = Assembly.GetExecutingAssembly();
-            var stream = _assembly.GetManifestResourceStream(resource);
-            var text = new StreamReader(stream).ReadToEnd();
-            return text;
+            using (var stream = _assembly.GetManifestResourceStream(resource))
+            using (var reader = new StreamReader(stream))
+            {
+                var text = reader.ReadToEnd();
+                return text;
+            }
         }
 
 		#region IReportPagePluginViewDataProvider Members

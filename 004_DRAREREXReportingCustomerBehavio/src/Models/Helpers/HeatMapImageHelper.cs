@@ -35,10 +35,12 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models.Helpers
 
                 foreach (var zone in zones)
                 {
-                    var pen = new Pen(zone.Color);
-                    var brush = new SolidBrush(zone.Color);
-                    graphics.DrawPolygon(pen, zone.Points.Select(a => new PointF(a.X * background.Width, a.Y * background.Height)).ToArray());
-                    graphics.DrawString(zone.Title, DefaultFont(), brush, zone.Points[0].X * background.Width, zone.Points[0].Y * background.Height);
+                    using (var pen = new Pen(zone.Color))
+                    using (var brush = new SolidBrush(zone.Color))
+                    {
+                        graphics.DrawPolygon(pen, zone.Points.Select(a => new PointF(a.X * background.Width, a.Y * background.Height)).ToArray());
+                        graphics.DrawString(zone.Title, DefaultFont(), brush, zone.Points[0].X * background.Width, zone.Points[0].Y * background.Height);
+                    }
                 }
             }
             return background;
@@ -172,8 +174,10 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models.Helpers
                 {
                     // x / legendWidth stays below 1, so the rightmost hot colour is approached but
                     // not reached.
-                    var brush = new SolidBrush(GetHeatMapColor(func, (double)x / legendWidth));
-                    g.FillRectangle(brush, x, 0, 1, totalHeight - 26);
+                    using (var brush = new SolidBrush(GetHeatMapColor(func, (double)x / legendWidth)))
+                    {
+                        g.FillRectangle(brush, x, 0, 1, totalHeight - 26);
+                    }
                 }
 
                 g.FillRectangle(System.Drawing.Brushes.Black, 0, totalHeight - 26, legendWidth, 2);
