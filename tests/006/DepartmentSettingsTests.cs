@@ -82,7 +82,7 @@ namespace Tests.Departments
             var result = new WorkTimeSettingsController().SaveDepartmentsForUser("saver", new[] { "DEP:t2", "DEP:t2", "DEP:t4" });
 
             Assert.Equal(true, ((JsonResult)result).Data);
-            var saved = PersonsAndDepartments.GetInstance().Operatorses["saver"];
+            var saved = PersonsAndDepartments.GetInstance().Operators["saver"];
             Assert.Equal(new[] { "t2", "t4" }, saved[PluginType.WorkTimeManager].DepartmentsIds.OrderBy(id => id));
         }
 
@@ -95,7 +95,7 @@ namespace Tests.Departments
                 new BaseSettingsController(type).SaveDepartmentsForUser("types", new[] { "DEP:" + type });
             }
 
-            var saved = PersonsAndDepartments.GetInstance().Operatorses["types"];
+            var saved = PersonsAndDepartments.GetInstance().Operators["types"];
             Assert.All(types, type => Assert.Equal(new[] { type.ToString() }, saved[type].DepartmentsIds));
         }
 
@@ -108,7 +108,7 @@ namespace Tests.Departments
                 controller.SaveDepartmentsForUser("clearer", new[] { "DEP:t3" });
 
                 Assert.Equal(true, ((JsonResult)controller.SaveDepartmentsForUser("clearer", none)).Data);
-                Assert.Null(PersonsAndDepartments.GetInstance().Operatorses["clearer"][PluginType.WorkTimeManager].DepartmentsIds);
+                Assert.Null(PersonsAndDepartments.GetInstance().Operators["clearer"][PluginType.WorkTimeManager].DepartmentsIds);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Tests.Departments
                 var data = ((JsonResult)new WorkTimeSettingsController().SaveDepartmentsForUser(username, new[] { "DEP:t3" })).Data;
 
                 Assert.Equal("This user can't have settings.", data.GetType().GetProperty("error").GetValue(data));
-                Assert.Null(PersonsAndDepartments.GetInstance().Operatorses[username][PluginType.WorkTimeManager].DepartmentsIds);
+                Assert.Null(PersonsAndDepartments.GetInstance().Operators[username][PluginType.WorkTimeManager].DepartmentsIds);
             }
         }
     }

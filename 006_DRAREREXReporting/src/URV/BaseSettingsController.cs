@@ -30,15 +30,15 @@ namespace DRAREREX.Reporting.URV
         public ActionResult GetDepartmentsForUser(string username)
         {
             var departmentsFull = sectionReport == PluginType.AccessManager? 
-                PersonsAndDepartments.GetInstance().Operatorses[username]
+                PersonsAndDepartments.GetInstance().Operators[username]
                 [PluginType.AccessManager].DepartmentsIds:
                 sectionReport == PluginType.PeopleCounter?
-                PersonsAndDepartments.GetInstance().Operatorses[username]
+                PersonsAndDepartments.GetInstance().Operators[username]
                 [PluginType.PeopleCounter].DepartmentsIds:
                 sectionReport == PluginType.SectionReport ?
-                PersonsAndDepartments.GetInstance().Operatorses[username]
+                PersonsAndDepartments.GetInstance().Operators[username]
                 [PluginType.SectionReport].DepartmentsIds:
-                PersonsAndDepartments.GetInstance().Operatorses[username]
+                PersonsAndDepartments.GetInstance().Operators[username]
                 [PluginType.WorkTimeManager].DepartmentsIds;
 
             if (departmentsFull == null)

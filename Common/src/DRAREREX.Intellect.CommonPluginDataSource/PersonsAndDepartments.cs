@@ -26,7 +26,7 @@ namespace DRAREREX.Intellect.CommonPluginDataSource
         /// <summary>
         /// The choice of each user by user name, then by plug-in type.
         /// </summary>
-        public OperatorsDepartments Operatorses { get; private set; }
+        public OperatorsDepartments Operators { get; private set; }
 
         public void Update()
         {
@@ -43,7 +43,7 @@ namespace DRAREREX.Intellect.CommonPluginDataSource
                     }
                 }
             }
-            Operatorses = operators;
+            Operators = operators;
         }
     }
 
