@@ -102,7 +102,7 @@ namespace RemoteProtocolConnector
 
             if (chkMoveEvents.Checked)
             {
-                tbxLog.Text += updater.MovieOldEvents(iCS, pCS, (Int32)nudInsertTimeOut.Value);
+                tbxLog.Text += updater.MoveOldEvents(iCS, pCS, (Int32)nudInsertTimeOut.Value);
             }
             if (chkDropOldProtocol.Checked)
             {

@@ -92,13 +92,13 @@ namespace RemoteProtocolConnector
             return name.Replace("]", "]]");
         }
 
-        public String CreateLinks(String commonСonnectionString, String protocolConnectionString,Boolean reverseConnect)
+        public String CreateLinks(String commonConnectionString, String protocolConnectionString,Boolean reverseConnect)
         {
-            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
+            if (String.IsNullOrEmpty(commonConnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null \r\n";
             }
-            OleDbConnectionStringBuilder ICS = stringToOleDbCS(commonСonnectionString);
+            OleDbConnectionStringBuilder ICS = stringToOleDbCS(commonConnectionString);
             OleDbConnectionStringBuilder PCS = stringToOleDbCS(protocolConnectionString);
             // Two empty strings give equal empty Data Sources, so they count as one instance and
             // no link is made.
@@ -140,10 +140,10 @@ namespace RemoteProtocolConnector
                 {
                     sqlConn.ConnectionString = PCS.ConnectionString;
                     sqlConn.Open();
-                    var sqlComand = new SqlCommand(_createDB, sqlConn);
-                    sqlComand.Parameters.AddWithValue("@name", DBName.Trim());
-                    sqlComand.ExecuteNonQuery();
-                    sqlComand.Parameters.Clear();
+                    var sqlCommand = new SqlCommand(_createDB, sqlConn);
+                    sqlCommand.Parameters.AddWithValue("@name", DBName.Trim());
+                    sqlCommand.ExecuteNonQuery();
+                    sqlCommand.Parameters.Clear();
                     res = "Create Protocol DB - ok\r\n";
                     if (PCS.ContainsKey("initial catalog"))
                     {
@@ -165,10 +165,10 @@ namespace RemoteProtocolConnector
                         // The script is split at whitespace followed by "go" in any case. Only the
                         // first batch containing the PROTOCOL table definition runs. If no batch
                         // matches, the text is null and the execute fails into the catch.
-                        sqlComand.CommandText =
+                        sqlCommand.CommandText =
                             (Regex.Split(File.ReadAllText(_intPostUpdateSqlPath), @"\s[Gg][Oo]")
                             .FirstOrDefault(s => s.Contains(@"CREATE TABLE [dbo].[PROTOCOL]")));
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand.ExecuteNonQuery();
                         res += "Create a Protocol table - ok\r\n";
                     }
                     else
@@ -185,14 +185,14 @@ namespace RemoteProtocolConnector
             return res;
         }
 
-        public String CreateSynonymsIntToProt(String commonСonnectionString, String protocolConnectionString)
+        public String CreateSynonymsIntToProt(String commonConnectionString, String protocolConnectionString)
         {
             String res = "";
-            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
+            if (String.IsNullOrEmpty(commonConnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null\r\n";
             }
-            OleDbConnectionStringBuilder ICS = stringToOleDbCS(commonСonnectionString);
+            OleDbConnectionStringBuilder ICS = stringToOleDbCS(commonConnectionString);
             OleDbConnectionStringBuilder PCS = stringToOleDbCS(protocolConnectionString);
 
             try
@@ -203,23 +203,23 @@ namespace RemoteProtocolConnector
                     // Protocol_old first, because the synonym takes its name.
                     sqlConn.ConnectionString = ICS.ConnectionString;
                     sqlConn.Open();
-                    var sqlComand = new SqlCommand(
+                    var sqlCommand = new SqlCommand(
                         string.Format(_checkCreatedAndRenameTable,"Protocol", "Protocol_old"),
                         sqlConn);
-                    sqlComand.ExecuteNonQuery();
+                    sqlCommand.ExecuteNonQuery();
                     // A missing catalog, or one literally named "NULL", skips the synonym.
-                    var initialCataog = PCS.ContainsKey("initial catalog") ? PCS["initial catalog"].ToString() : "NULL";
-                    if (initialCataog != "NULL")
+                    var initialCatalog = PCS.ContainsKey("initial catalog") ? PCS["initial catalog"].ToString() : "NULL";
+                    if (initialCatalog != "NULL")
                     {
-                        sqlComand.CommandText = string.Format(_dropSynonym, "[Protocol]");
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand.CommandText = string.Format(_dropSynonym, "[Protocol]");
+                        sqlCommand.ExecuteNonQuery();
                         res = "Drop old synonyms in Protocol DB - ok";
-                        sqlComand.CommandText = string.Format(
+                        sqlCommand.CommandText = string.Format(
                             _createSynonymTemplateString,
                             (AreSameSQLInstance(ICS, PCS) ? "" : "[" + escapeName(PCS.DataSource) + "]."),
-                            escapeName(initialCataog),
+                            escapeName(initialCatalog),
                             "[Protocol]");
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand.ExecuteNonQuery();
                         res += "Create new synonyms in database - ok\r\n";
                     }
 
@@ -236,15 +236,15 @@ namespace RemoteProtocolConnector
         /// This runs on the protocol database. It creates synonyms back to the common database,
         /// then the trigger batches from psimtriggers.wta.
         /// </summary>
-        public String CreateSynonymsProtocolToCommon(String commonСonnectionString, String protocolConnectionString)
+        public String CreateSynonymsProtocolToCommon(String commonConnectionString, String protocolConnectionString)
         {
             String res="";
             if (!File.Exists(@"psimtriggers.wta")) { return "triggers.wta not found\r\n"; }
-            if (String.IsNullOrEmpty(commonСonnectionString) || String.IsNullOrEmpty(protocolConnectionString))
+            if (String.IsNullOrEmpty(commonConnectionString) || String.IsNullOrEmpty(protocolConnectionString))
             {
                 return "Server Connection - fail: Connection strings can not be empty or null\r\n";
             }
-            var ICS = stringToOleDbCS(commonСonnectionString);
+            var ICS = stringToOleDbCS(commonConnectionString);
             var PCS = stringToOleDbCS(protocolConnectionString);
             try
             {
@@ -252,35 +252,35 @@ namespace RemoteProtocolConnector
                 {
                     sqlConn.ConnectionString = PCS.ConnectionString;
                     sqlConn.Open();
-                    var sqlComand = new SqlCommand("", sqlConn);
+                    var sqlCommand = new SqlCommand("", sqlConn);
 
-                    var initialCataog = ICS.ContainsKey("initial catalog") ? ICS["initial catalog"].ToString() : "NULL";
-                    if (initialCataog != "NULL")
+                    var initialCatalog = ICS.ContainsKey("initial catalog") ? ICS["initial catalog"].ToString() : "NULL";
+                    if (initialCatalog != "NULL")
                     {
                         foreach (var s in _protocol_to_common_synonyms)
                         {
-                            sqlComand.CommandText = string.Format(_dropSynonym, s);
-                            sqlComand.ExecuteNonQuery();
+                            sqlCommand.CommandText = string.Format(_dropSynonym, s);
+                            sqlCommand.ExecuteNonQuery();
                             res +="Drop old synonyms in Protocol DB - ok\r\n";
-                            sqlComand.CommandText = string.Format(
+                            sqlCommand.CommandText = string.Format(
                                 _createSynonymTemplateString,
                                 (AreSameSQLInstance(ICS, PCS) ? "" : "[" + escapeName(ICS.DataSource) + "]."),
-                                escapeName(initialCataog),
+                                escapeName(initialCatalog),
                                 s);
-                            sqlComand.ExecuteNonQuery();
+                            sqlCommand.ExecuteNonQuery();
                         }
                         res +="Create Synonyms in Protocol DB - ok\r\n";
                     }
                     // The trigger file is read even when the synonyms were skipped.
                     var fileTriggers = File.ReadAllText(@"psimtriggers.wta");
-                    String[] parsedFleTriggers = Regex.Split(fileTriggers, @"\s[Gg][Oo]");
+                    String[] parsedFileTriggers = Regex.Split(fileTriggers, @"\s[Gg][Oo]");
                     //выбираем из файла и создаем триггер tr_protocol_insert_events
                     //создавать триггер без GO "работает" но это не так, некоторые операторы по отдельности выполнить нельзя. (objects do not exist yet.)
-                    var protoTriggers = parsedFleTriggers.Where(s => s.Contains(@"tr_protocol_insert_events")).ToList();
+                    var protoTriggers = parsedFileTriggers.Where(s => s.Contains(@"tr_protocol_insert_events")).ToList();
                     foreach (var sprot in protoTriggers)
                     {
-                        sqlComand.CommandText = sprot;
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand.CommandText = sprot;
+                        sqlCommand.ExecuteNonQuery();
                     }
                     res += "Create triggers in Protocol - ok\r\n";
                 }
@@ -296,7 +296,7 @@ namespace RemoteProtocolConnector
         /// Triggers on the new Protocol are disabled so the copied history does not fire them, then
         /// enabled again.
         /// </summary>
-        public String MovieOldEvents(String commonCS, String protocolCS,Int32 timeout)
+        public String MoveOldEvents(String commonCS, String protocolCS,Int32 timeout)
         {
             var ICS = stringToOleDbCS(commonCS);
             var PCS = stringToOleDbCS(protocolCS);
@@ -307,8 +307,8 @@ namespace RemoteProtocolConnector
                 {
                     sqlConn.ConnectionString = PCS.ConnectionString;
                     sqlConn.Open();
-                    var sqlComand = new SqlCommand("DISABLE TRIGGER all on Protocol", sqlConn);
-                    sqlComand.ExecuteNonQuery();
+                    var sqlCommand = new SqlCommand("DISABLE TRIGGER all on Protocol", sqlConn);
+                    sqlCommand.ExecuteNonQuery();
                     sqlConn.Close();
                 }
                 res+="Triggers are disabled - ok\r\n";
@@ -338,11 +338,11 @@ namespace RemoteProtocolConnector
                     {
                         sqlConn.ConnectionString = ICS.ConnectionString;
                         sqlConn.Open();
-                        var sqlComand = new SqlCommand(copyProtocolEvents, sqlConn);
+                        var sqlCommand = new SqlCommand(copyProtocolEvents, sqlConn);
                         // CommandTimeout is in seconds and 0 means no limit. The default of 500 gives
                         // 500 seconds.
-                        sqlComand.CommandTimeout = timeout;
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand.CommandTimeout = timeout;
+                        sqlCommand.ExecuteNonQuery();
                         sqlConn.Close();
                     }
                     res+="Events have been moved\r\n";
@@ -353,8 +353,8 @@ namespace RemoteProtocolConnector
                     {
                         sqlConn.ConnectionString = PCS.ConnectionString;
                         sqlConn.Open();
-                        var sqlComand = new SqlCommand("ENABLE TRIGGER all on Protocol", sqlConn);
-                        sqlComand.ExecuteNonQuery();
+                        var sqlCommand = new SqlCommand("ENABLE TRIGGER all on Protocol", sqlConn);
+                        sqlCommand.ExecuteNonQuery();
                     }
                     res+="Triggers enabled - ok\r\n";
                 }
@@ -381,8 +381,8 @@ namespace RemoteProtocolConnector
                 {
                     sqlConn.ConnectionString = ICS.ConnectionString;
                     sqlConn.Open();
-                    var sqlComand = new SqlCommand("drop table Protocol_old", sqlConn);
-                    sqlComand.ExecuteNonQuery();
+                    var sqlCommand = new SqlCommand("drop table Protocol_old", sqlConn);
+                    sqlCommand.ExecuteNonQuery();
                 }
                 res+="Default Protocol table has been deleted\r\n";
             }
@@ -407,25 +407,25 @@ namespace RemoteProtocolConnector
                 {
                     sqlConn.ConnectionString = primaryDB.ConnectionString;
                     sqlConn.Open();      
-                    var sqlComand=new SqlCommand(_check_links,sqlConn);
-                    sqlComand.Parameters.AddWithValue("@name", targetDB.DataSource);
-                    var connectionExist=sqlComand.ExecuteReader();
+                    var sqlCommand=new SqlCommand(_check_links,sqlConn);
+                    sqlCommand.Parameters.AddWithValue("@name", targetDB.DataSource);
+                    var connectionExist=sqlCommand.ExecuteReader();
                     if (!connectionExist.HasRows)
                     {
                         // Closing the connection also closes the open reader, so the next commands
                         // can run.
                         sqlConn.Close();
                         sqlConn.Open();
-                        sqlComand=new SqlCommand(_linkedserver_string,sqlConn);
-                        sqlComand.Parameters.AddWithValue("@server", targetDB.DataSource);
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand=new SqlCommand(_linkedserver_string,sqlConn);
+                        sqlCommand.Parameters.AddWithValue("@server", targetDB.DataSource);
+                        sqlCommand.ExecuteNonQuery();
                         object userID = targetDB.ContainsKey("user id") ? (object)targetDB["user id"].ToString() : DBNull.Value;
                         object pass = targetDB.ContainsKey("password") ? (object)targetDB["password"].ToString() : DBNull.Value;
-                        sqlComand = new SqlCommand(_linkedserverlogin_string, sqlConn);
-                        sqlComand.Parameters.AddWithValue("@rmtsrvname", targetDB.DataSource);
-                        sqlComand.Parameters.AddWithValue("@rmtuser", userID);
-                        sqlComand.Parameters.AddWithValue("@rmtpassword", pass);
-                        sqlComand.ExecuteNonQuery();
+                        sqlCommand = new SqlCommand(_linkedserverlogin_string, sqlConn);
+                        sqlCommand.Parameters.AddWithValue("@rmtsrvname", targetDB.DataSource);
+                        sqlCommand.Parameters.AddWithValue("@rmtuser", userID);
+                        sqlCommand.Parameters.AddWithValue("@rmtpassword", pass);
+                        sqlCommand.ExecuteNonQuery();
                     }
 
                 }

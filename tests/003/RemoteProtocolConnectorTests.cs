@@ -108,7 +108,7 @@ namespace Tests.RemoteProtocol
             Query(protocol, "CREATE TABLE Protocol (objid varchar(10), time datetime, time2 datetime, pk varchar(36))");
             updater.GetType().GetMethod("CreateSynonymsProtocolToCommon").Invoke(updater, new object[] { "Data Source=x", protocol });
 
-            var log = (string)updater.GetType().GetMethod("MovieOldEvents").Invoke(updater, new object[] { protocol, protocol, 5 });
+            var log = (string)updater.GetType().GetMethod("MoveOldEvents").Invoke(updater, new object[] { protocol, protocol, 5 });
 
             Assert.DoesNotContain("Events have been moved", log);
             Query(protocol, "INSERT INTO Protocol (objid, time, pk) VALUES ('1', '2024-01-01 10:00:00', 'a')");
