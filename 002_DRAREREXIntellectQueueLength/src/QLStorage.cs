@@ -64,7 +64,7 @@ namespace DRAREREX.Intellect.QueueLength
                     // Looks up one address per camera, so the cost grows with the number of linked
                     // cameras.
                     foreach (var cam in sourceList)
-                        cam.Ip = Axxon.Reporting.Plugin.Helpers.IntellectCamera.GetIntellectCameraIpAddress2(cam.Id, "");
+                        cam.Ip = Axxon.Reporting.Plugin.Helpers.IntellectCamera.GetIntellectCameraIpAddress(cam.Id, "");
 
                     return sourceList.ToList();
                 }

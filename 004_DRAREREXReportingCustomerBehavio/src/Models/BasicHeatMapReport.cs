@@ -50,7 +50,7 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
 
             // Detector list is loaded once per instance, at construction, so detectors added later
             // are not seen by this report object.
-            _zoneDictionary = CustomerBehaviorStorage.GetInstance().GetDetectors2();
+            _zoneDictionary = CustomerBehaviorStorage.GetInstance().GetDetectors();
 		}
 
 		protected BasicHeatMapReport(SerializationInfo info, StreamingContext context)
@@ -58,7 +58,7 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
 		{
             // Detectors are not serialized; a deserialized report reloads them from storage
             // instead.
-            _zoneDictionary = CustomerBehaviorStorage.GetInstance().GetDetectors2();
+            _zoneDictionary = CustomerBehaviorStorage.GetInstance().GetDetectors();
 
             // Keys come from the member names, so renaming Period, SourceDescriptors or
             // WeekDaysFilter changes the serialized keys and stored reports keep the old names.

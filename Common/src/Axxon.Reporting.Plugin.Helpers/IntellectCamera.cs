@@ -10,7 +10,7 @@ namespace Axxon.Reporting.Plugin.Helpers
         /// The camera's IP address as the platform's database holds it, or defaultIp when the camera
         /// has none there.
         /// </summary>
-        public static string GetIntellectCameraIpAddress2(string cameraId, string defaultIp)
+        public static string GetIntellectCameraIpAddress(string cameraId, string defaultIp)
         {
             using (var context = new DRAREREX_DBContext(DBSettings.PSIMDB))
             {

@@ -24,7 +24,7 @@ namespace DRAREREX.Intellect.CustomerBehavior
         /// The detectors with their source, area and zones; a zone's points are stored as
         /// "x,y;x,y;..." in fractions of the image size.
         /// </summary>
-        public IEnumerable<DetectorConfig> GetDetectors2()
+        public IEnumerable<DetectorConfig> GetDetectors()
         {
             var zones = query("SELECT [uid], [detector_uid], [name], [points] FROM [dbo].[CB_ZONE] ORDER BY [name]");
             return query("SELECT [uid], [name], [area] FROM [dbo].[CB_DETECTOR] ORDER BY [area], [name]")
