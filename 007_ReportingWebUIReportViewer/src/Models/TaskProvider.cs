@@ -24,23 +24,23 @@ namespace Reporting.WebUI.ReportViewer.Models
 
         public IEnumerable<ITask> GetNextTasks()
         {
-            IEnumerable<DRAREREX.DbUtility.Entities.Task> source = this._reportProvider.GetActiveTasks();
+            IEnumerable<Task> source = _reportProvider.GetActiveTasks();
             // Min throws on an empty sequence, so no active tasks must return an empty array
             // first.
-            if (!source.Any<DRAREREX.DbUtility.Entities.Task>())
-                return (IEnumerable<ITask>) new ITask[0];
+            if (!source.Any())
+                return new ITask[0];
             DateTime utcNow = Clock.Now;
-            DateTime minDate = source.Min<DRAREREX.DbUtility.Entities.Task, DateTime>((Func<DRAREREX.DbUtility.Entities.Task, DateTime>) (c => DRAREREX.DbUtility.Entities.Task.Helper.StartDateTime(c)));
+            DateTime minDate = source.Min(c => Task.Helper.StartDateTime(c));
             // Only tasks sharing the earliest start time are returned, and none until that time is
             // reached, so later tasks wait for the next call. ToList fixes the result at this
             // moment.
-            return source.Where<DRAREREX.DbUtility.Entities.Task>((Func<DRAREREX.DbUtility.Entities.Task, bool>) (c => DRAREREX.DbUtility.Entities.Task.Helper.StartDateTime(c) == minDate && minDate <= utcNow)).Select(c => new ScheduleTask(c.TaskId, DRAREREX.DbUtility.Entities.Task.Helper.StartDateTime(c), _reportProvider)).Cast<ITask>().ToList<ITask>();
+            return source.Where(c => Task.Helper.StartDateTime(c) == minDate && minDate <= utcNow).Select(c => new ScheduleTask(c.TaskId, Task.Helper.StartDateTime(c), _reportProvider)).Cast<ITask>().ToList();
         }
 
         public ITask GetTask(int id)
         {
             ScheduleTask result = null;
-            DRAREREX.DbUtility.Entities.Task task = _reportProvider.GetTask(id);
+            Task task = _reportProvider.GetTask(id);
             if (task != null)
             {
                 // A looked-up task is scheduled at the current time, not at its stored start time.
