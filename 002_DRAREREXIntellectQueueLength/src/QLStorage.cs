@@ -66,7 +66,7 @@ namespace DRAREREX.Intellect.QueueLength
                     foreach (var cam in sourceList)
                         cam.Ip = Axxon.Reporting.Plugin.Helpers.IntellectCamera.GetIntellectCameraIpAddress(cam.Id, "");
 
-                    return sourceList.ToList();
+                    return sourceList;
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
@@ -108,9 +108,7 @@ namespace DRAREREX.Intellect.QueueLength
                 {
                     // Table name comes from sourceType, which the check above restricts to OBJ_
                     // plus word characters.
-                    var sourceList = context.Database.SqlQuery<Source>(String.Format("select id, name from OBJ_{0}", sourceType)).ToList();
-                    
-                    return sourceList;
+                    return context.Database.SqlQuery<Source>(String.Format("select id, name from OBJ_{0}", sourceType)).ToList();
                 }
                 catch (System.Data.SqlClient.SqlException ex)
                 {
@@ -143,7 +141,7 @@ namespace DRAREREX.Intellect.QueueLength
 
                 foreach (var group in groupByDetector.Select(gr => gr.ToList()))
                 {
-                    var count = group.ToArray().Count();
+                    var count = group.Count;
                     // Each row ends where the next row of the same detector starts, e.g. rows at
                     // 10:00, 10:05 and 10:10 end at 10:05, 10:10 and 10:10.
                     for (var i = 0; i < count - 1; ++i)

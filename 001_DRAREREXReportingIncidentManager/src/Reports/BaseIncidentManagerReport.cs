@@ -105,7 +105,7 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
 
         public IEnumerable<SelectTreeItem2> getOperatorsList()
         {
-            var list = _storage.GetIntellectUsers().Select(s =>
+            return _storage.GetIntellectUsers().Select(s =>
                 new SelectTreeItem2
                 {
                     id = s.Guid.ToString(),
@@ -114,8 +114,6 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
                         {"selected", Operators != null ? Operators.Contains(s.Guid.ToString()) : true }
                     }
                 }).ToList();
-
-            return list;
         }
 
         /// <summary>
@@ -147,17 +145,15 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
                 item.server_name = item.incident.slave_id;
 
                 item.objid = item.incident.objid;
-                var objs = CommonObjects.GetInstance().ObjectNames;
-                var OBJECT = objs.FirstOrDefault(f => f.Objid == item.incident.objid && f.Objtype == item.incident.objtype);
+                var objectName = CommonObjects.GetInstance().ObjectNames.FirstOrDefault(f => f.Objid == item.incident.objid && f.Objtype == item.incident.objtype);
                 // An unknown object gets an empty name rather than failing the row.
-                item.object_name = OBJECT != null ? OBJECT.Name : "";
+                item.object_name = objectName != null ? objectName.Name : "";
 
 
-                var evs = CommonObjects.GetInstance().Events;
-                var ACTION = evs.FirstOrDefault(f => f.ObjectType == item.incident.objtype && f.Action == item.incident.action);
+                var action = CommonObjects.GetInstance().Events.FirstOrDefault(f => f.ObjectType == item.incident.objtype && f.Action == item.incident.action);
                 // When no event matches the object type and action, the raw action code is shown
                 // instead.
-                item.action_name = ACTION != null ? ACTION.Name : item.incident.action;
+                item.action_name = action != null ? action.Name : item.incident.action;
 
                 switch (item.incident.resolution)
                 {
@@ -181,17 +177,12 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
                 // one, they become Picture1, Picture2 and Picture3.
                 foreach (var i_h in item.incident_hl.Where(h => h.images != null).ToList())
                 {
-                    i_h.image_list = i_h.images.Where(i => i != "").Select(i =>
+                    i_h.image_list = i_h.images.Where(i => i != "").Select(i => new ImageIncident
                     {
-                        var image = new ImageIncident
-                        {
-                            Id = i,
-                            name = SharpShooterMultiLanguage.GetInstance().GetString("Instrumentation.ElemntsNameAndCategories", "Picture") + (imageNumber++),
-                            incident_id = id,
-                            image_path = ConfigurationManager.AppSettings["ManagerIncidentUrl"] + "/Download/" + item.server_id + '/' + i
-                        };
-
-                        return image;
+                        Id = i,
+                        name = SharpShooterMultiLanguage.GetInstance().GetString("Instrumentation.ElemntsNameAndCategories", "Picture") + (imageNumber++),
+                        incident_id = id,
+                        image_path = ConfigurationManager.AppSettings["ManagerIncidentUrl"] + "/Download/" + item.server_id + '/' + i
                     }).ToArray();
                 }
 
@@ -211,7 +202,7 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
                     i.operator_id = o == null ? "" : o.Id == "*" ? ADMIN_UNIQUE_NAME : o.Id;
                     // The extras column lists the picture names built above, joined by commas. It
                     // is empty when the line had no image ids.
-                    i.extras = i.images == null ? "" : string.Join(", ", i.image_list.Select(img => { return img.name; }));
+                    i.extras = i.images == null ? "" : string.Join(", ", i.image_list.Select(img => img.name));
                     // History lines without a time of their own take the incident's time.
                     i.line_datetime = i.line_datetime.HasValue ? TimeZoneInfo.ConvertTimeFromUtc(i.line_datetime.Value, TimeZoneInfo.Local) : item.datetime;
                 });
@@ -254,13 +245,11 @@ namespace DRAREREX.Reporting.IncidentManager.Reports
         {
             // The embedded resource name is the namespace prefix plus the template key. A key with
             // no matching resource leaves the stream null.
-            var regKEY = "DRAREREX.Reporting.IncidentManager." + templateKey;
-            var executingAssembly = Assembly.GetExecutingAssembly();
-            using (var stream = executingAssembly.GetManifestResourceStream(regKEY))
+            var resourceName = "DRAREREX.Reporting.IncidentManager." + templateKey;
+            using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName))
             using (var reader = new StreamReader(stream))
             {
-                string templateContent = reader.ReadToEnd();
-                return templateContent;
+                return reader.ReadToEnd();
             }
         }
 

@@ -110,12 +110,10 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
         public static string getTemplateContent(string templateKey)
         {
             var resource = "DRAREREX.Reporting.CustomerBehaviorPlugin." + templateKey;
-            var _assembly = Assembly.GetExecutingAssembly();
-            using (var stream = _assembly.GetManifestResourceStream(resource))
+            using (var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource))
             using (var reader = new StreamReader(stream))
             {
-                var text = reader.ReadToEnd();
-                return text;
+                return reader.ReadToEnd();
             }
         }
 
@@ -157,7 +155,7 @@ namespace DRAREREX.Reporting.CustomerBehaviorPlugin.Models
 			// Period changes (the drop-down depends on Period).
 			data.Add(WEEKDAYS_VIEWDATA_KEY, new Func<string, IEnumerable<SelectListItem>>(selectWeekDays));
             data.Add(SOURCEDESCRIPTORS_DICTIONARY_VIEWDATA_KEY, getAvailableDetectorsMap());
-			data.Add(AVAILABLEPERIODTYPES_VIEWDATA_KEY, (DatePeriodType?)AVAILABLE_PERIOD_TYPES);
+			data.Add(AVAILABLEPERIODTYPES_VIEWDATA_KEY, AVAILABLE_PERIOD_TYPES);
 		}
 
         /// <summary>

@@ -75,9 +75,7 @@ namespace DRAREREX.Reporting.URV
 
         public IEnumerable<SelectTreeItem2> getDepartmentsTree(List<string> selected)
         {
-            var n = new GeneralConfigurationManager();
-
-            int displayType = n.DepartmentTreeNumber;
+            int displayType = new GeneralConfigurationManager().DepartmentTreeNumber;
 
             IEnumerable<Department> rootDepartments = Departments.Where(d => (String.IsNullOrEmpty(d.Owner_id) || d.Owner_id == "0"));
            
@@ -105,7 +103,7 @@ namespace DRAREREX.Reporting.URV
 
         protected List<SelectTreeItem2> getChildren(string depId, List<string> selected, int displayType)
         {
-            return Departments.Where(d => d.Owner_id == depId.ToString()).Select(d =>
+            return Departments.Where(d => d.Owner_id == depId).Select(d =>
             {
                 Dictionary<string, bool> state = null;
                 if (displayType == 1)

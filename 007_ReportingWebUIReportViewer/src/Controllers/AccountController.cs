@@ -133,8 +133,7 @@ namespace Reporting.WebUI.ReportViewer.Controllers
                 FormsAuthentication.FormsCookiePath);
 
             {
-                string str = FormsAuthentication.Encrypt(authTicket);
-                var authCookie = new HttpCookie(FormsAuthentication.FormsCookieName, str);
+                var authCookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(authTicket));
 
                 authCookie.HttpOnly = true;
                 //always set path so that cookie works under virtual directory.
@@ -190,7 +189,7 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         public ActionResult LogOnFromIntellect(string name, string passwordHash, string redirectUrl, string lang)
         {
             IPsimMembershipProvider provider = Membership.Providers.Cast<MembershipProvider>().Where(
-                    provider1 => provider1 is IPsimMembershipProvider).FirstOrDefault() as IPsimMembershipProvider;
+                    p => p is IPsimMembershipProvider).FirstOrDefault() as IPsimMembershipProvider;
 
             if (provider != null && provider.ValidateUserByPasswordHash(name, passwordHash))
             {

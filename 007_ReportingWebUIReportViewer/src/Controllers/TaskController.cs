@@ -139,15 +139,13 @@ namespace Reporting.WebUI.ReportViewer.Controllers
         private Dictionary<int, string> getScheduleList()
         {
             var schedules = _reportProvider.GetScheduleItems(userName, isAdmin());
-            var enumerable = schedules.Select(s => new { Id = s.ScheduleItemId, Value = ScheduleItem.Helper.Create(s).ToString() });
-            return enumerable.ToDictionary(s => s.Id, s => s.Value);
+            return schedules.ToDictionary(s => s.ScheduleItemId, s => ScheduleItem.Helper.Create(s).ToString());
         }
 
         private Dictionary<int, string> getRuleList()
         {
             var rules = _reportProvider.GetRules(userName, isAdmin());
-            var enumerable = rules.Select(r => new { Id = r.RuleId, Value = r.Name });
-            return enumerable.ToDictionary(r => r.Id, r => r.Value);
+            return rules.ToDictionary(r => r.RuleId, r => r.Name);
         }
 
         //
