@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests.WebApplication
 {
     /// <summary>
-    /// The jobs of the web application, through HTTP on the started application.
+    /// The web application, through HTTP on the started application.
     /// </summary>
     [Collection("SqlServer")]
     public partial class WebApplicationTests : IClassFixture<WebApplicationHost>
